@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Undestructible : MonoBehaviour {
+	
+	/// <summary>
+	/// Keeps this object across scene loads. This applies only to root objects.
+	/// </summary>
+	void Start () {
+		DontDestroyOnLoad(this.gameObject);
+	}
+}
