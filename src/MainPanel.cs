@@ -66,9 +66,9 @@ public class MainPanel : UIBase {
 
     void OnClickFacebook()
     {
-        // While social login is canceled or uninitialized, every social button restarts the login
+        // While social login is canceled or not connected, every social button restarts the login
         // process instead of acting.
-        if(SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.canceled || SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.uninitialized)
+        if(SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.canceled || SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.notConnected)
         {
             SocialInitializer.instance.StartSocialProcess(string.Empty);
         }
@@ -88,7 +88,7 @@ public class MainPanel : UIBase {
 
     void OnClickLeaderboard()
     {
-        if(SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.canceled || SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.uninitialized)
+        if(SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.canceled || SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.notConnected)
         {
             SocialInitializer.instance.StartSocialProcess(string.Empty);
         }
@@ -100,7 +100,7 @@ public class MainPanel : UIBase {
 
     void OnClickAchievements()
     {
-        if (SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.canceled || SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.uninitialized)
+        if (SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.canceled || SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.notConnected)
         {
             SocialInitializer.instance.StartSocialProcess(string.Empty);
         }
