@@ -1,0 +1,136 @@
+// Stand-in for the Heyzap ads SDK: start, interstitial, rewarded (incentivized) video and banner.
+// An ad is available once fetched; Show tells the display listener "show", then how it ended, and
+// consumes the ad. Tests may read or set the public static state.
+namespace Heyzap
+{
+	public static class HeyzapAds
+	{
+		public const int FLAG_NO_OPTIONS = 0;
+
+		/// <summary>Publisher id given to Start; null before Start.</summary>
+		public static string PublisherId;
+
+		/// <summary>Starts the SDK; interstitials are fetched automatically from here on.</summary>
+		public static void Start(string publisherId, int flags)
+		{
+			PublisherId = publisherId;
+			HZInterstitialAd.Ready = true;
+		}
+	}
+
+	public static class HZInterstitialAd
+	{
+		public delegate void AdDisplayListener(string adState, string adTag);
+
+		/// <summary>True while a fetched interstitial waits to be shown.</summary>
+		public static bool Ready;
+		/// <summary>Number of interstitials shown.</summary>
+		public static int ShownCount;
+		static AdDisplayListener listener;
+
+		public static void SetDisplayListener(AdDisplayListener l)
+		{
+			listener = l;
+		}
+
+		public static bool IsAvailable()
+		{
+			return Ready;
+		}
+
+		public static void Show()
+		{
+			if (!Ready)
+			{
+				Tell("failed");
+				return;
+			}
+			Ready = false;
+			ShownCount++;
+			Tell("show");
+			Tell("hide");
+			// automatic fetching (on since HeyzapAds.Start) loads the next one
+			Ready = HeyzapAds.PublisherId != null;
+		}
+
+		static void Tell(string state)
+		{
+			if (listener != null)
+			{
+				listener(state, "default");
+			}
+		}
+	}
+
+	public static class HZIncentivizedAd
+	{
+		public delegate void AdDisplayListener(string adState, string adTag);
+
+		/// <summary>True while a fetched rewarded video waits to be shown.</summary>
+		public static bool Ready;
+		/// <summary>Number of rewarded videos shown.</summary>
+		public static int ShownCount;
+		static AdDisplayListener listener;
+
+		public static void SetDisplayListener(AdDisplayListener l)
+		{
+			listener = l;
+		}
+
+		public static void Fetch()
+		{
+			Ready = true;
+		}
+
+		public static bool IsAvailable()
+		{
+			return Ready;
+		}
+
+		public static void Show()
+		{
+			if (!Ready)
+			{
+				Tell("failed");
+				return;
+			}
+			Ready = false;
+			ShownCount++;
+			Tell("show");
+			Tell("incentivized_result_complete");
+		}
+
+		static void Tell(string state)
+		{
+			if (listener != null)
+			{
+				listener(state, "default");
+			}
+		}
+	}
+
+	public class HZBannerShowOptions
+	{
+		public const string POSITION_BOTTOM = "bottom";
+		public string Position = POSITION_BOTTOM;
+	}
+
+	public static class HZBannerAd
+	{
+		/// <summary>True while the banner is on screen.</summary>
+		public static bool Showing;
+		/// <summary>Position of the banner last shown.</summary>
+		public static string Position;
+
+		public static void ShowWithOptions(HZBannerShowOptions options)
+		{
+			Showing = true;
+			Position = options.Position;
+		}
+
+		public static void Hide()
+		{
+			Showing = false;
+		}
+	}
+}

@@ -1,0 +1,45 @@
+// Stand-in for the Prime31 Etcetera plug-in's local notification scheduler (the device's).
+// Scheduled notifications are kept, with their ids, until cancelled; tests read EtceteraAndroid.Scheduled.
+using System.Collections.Generic;
+
+namespace Prime31
+{
+	public class AndroidNotificationConfiguration
+	{
+		public long secondsFromNow;
+		public string title;
+		public string subtitle;
+		public string tickerText;
+		public string groupKey;
+		public string largeIcon;
+		public string smallIcon;
+
+		public AndroidNotificationConfiguration(long secondsFromNow, string title, string subtitle, string tickerText)
+		{
+			this.secondsFromNow = secondsFromNow;
+			this.title = title;
+			this.subtitle = subtitle;
+			this.tickerText = tickerText;
+		}
+	}
+
+	public static class EtceteraAndroid
+	{
+		/// <summary>Notifications waiting on the device, by id.</summary>
+		public static Dictionary<int, AndroidNotificationConfiguration> Scheduled = new Dictionary<int, AndroidNotificationConfiguration>();
+		static int lastId;
+
+		/// <summary>Schedules a notification and returns its id (never 0).</summary>
+		public static int scheduleNotification(AndroidNotificationConfiguration config)
+		{
+			lastId++;
+			Scheduled[lastId] = config;
+			return lastId;
+		}
+
+		public static void cancelNotification(int notificationId)
+		{
+			Scheduled.Remove(notificationId);
+		}
+	}
+}
