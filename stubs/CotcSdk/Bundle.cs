@@ -10,7 +10,10 @@ namespace CotcSdk
 {
 	public class Bundle
 	{
-		public enum DataType { None, Boolean, Integer, Double, String, Array, Object }
+		public enum DataType
+		{
+			None, Boolean, Integer, Double, String, Array, Object
+		}
 
 		DataType type;
 		object value;
@@ -22,10 +25,29 @@ namespace CotcSdk
 			get { return type; }
 		}
 
-		public Bundle(bool v) { type = DataType.Boolean; value = v; }
-		public Bundle(int v) { type = DataType.Integer; value = (long)v; }
-		public Bundle(long v) { type = DataType.Integer; value = v; }
-		public Bundle(double v) { type = DataType.Double; value = v; }
+		public Bundle(bool v)
+		{
+			type = DataType.Boolean;
+			value = v;
+		}
+
+		public Bundle(int v)
+		{
+			type = DataType.Integer;
+			value = (long)v;
+		}
+
+		public Bundle(long v)
+		{
+			type = DataType.Integer;
+			value = v;
+		}
+
+		public Bundle(double v)
+		{
+			type = DataType.Double;
+			value = v;
+		}
 
 		public Bundle(string v)
 		{
@@ -122,14 +144,6 @@ namespace CotcSdk
 			get { return dict != null ? new List<string>(dict.Keys) : new List<string>(); }
 		}
 
-		internal void Remove(string key)
-		{
-			if (dict != null)
-			{
-				dict.Remove(key);
-			}
-		}
-
 		// The object under key, made when missing.
 		internal Bundle Obj(string key)
 		{
@@ -155,11 +169,30 @@ namespace CotcSdk
 			return FromJson(ToJson());
 		}
 
-		public static implicit operator Bundle(bool v) { return new Bundle(v); }
-		public static implicit operator Bundle(int v) { return new Bundle(v); }
-		public static implicit operator Bundle(long v) { return new Bundle(v); }
-		public static implicit operator Bundle(double v) { return new Bundle(v); }
-		public static implicit operator Bundle(string v) { return new Bundle(v); }
+		public static implicit operator Bundle(bool v)
+		{
+			return new Bundle(v);
+		}
+
+		public static implicit operator Bundle(int v)
+		{
+			return new Bundle(v);
+		}
+
+		public static implicit operator Bundle(long v)
+		{
+			return new Bundle(v);
+		}
+
+		public static implicit operator Bundle(double v)
+		{
+			return new Bundle(v);
+		}
+
+		public static implicit operator Bundle(string v)
+		{
+			return new Bundle(v);
+		}
 
 		public static implicit operator string(Bundle b)
 		{
@@ -298,11 +331,6 @@ namespace CotcSdk
 				case DataType.Double: w.WriteNumberValue((double)value); break;
 				default: w.WriteNullValue(); break;
 			}
-		}
-
-		public override string ToString()
-		{
-			return ToJson();
 		}
 	}
 

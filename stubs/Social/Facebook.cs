@@ -182,7 +182,7 @@ namespace Facebook.MiniJSON
 {
 	// src names this namespace in a using line and takes nothing from it; a namespace needs a type to be
 	// seen from another assembly.
-	static class NamespaceMarker
+	internal class Placeholder
 	{
 	}
 }

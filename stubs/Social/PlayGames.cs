@@ -116,7 +116,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 {
 	// src names this namespace in a using line and takes nothing from it; a namespace needs a type to be
 	// seen from another assembly.
-	static class NamespaceMarker
+	internal class Placeholder
 	{
 	}
 }
