@@ -86,7 +86,12 @@ public class InAppPurchase : MonoBehaviour, IInitializer
 	/// 
 	public static void Restore()
 	{
-
+		IAP.restoreCompletedTransactions(productId =>
+		{
+			ManagedProduct item = GetProductByID(productId) as ManagedProduct;
+			if (item != null)
+				item.ForcePurchase();
+		});
 	}
 
 	/// <summary>
