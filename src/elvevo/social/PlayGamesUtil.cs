@@ -165,14 +165,15 @@ public class SocialInitializer : MonoBehaviour , IInitializer{
 		{
 			Chain socialChain = new Chain ("InitFacebook");
 			socialChain.verbose = true;
-			// successCallback fires once the Facebook init step either continues or is cut, so
-			// start-up is reported as done before the cloud and Play Games steps finish.
+			// On the start-up run ("start"), successCallback fires once the Facebook init step either
+			// continues or is cut, so start-up is reported as done before the cloud and Play Games
+			// steps finish; a restart from the menu has no start-up to report to.
 			FacebookUtil.InitFacebook(socialChain)
 				.OnCut(o =>{primaryStatus = PrimaryStatus.canceled;
-					successCallback(true);
+					if (msg == "start") successCallback(true);
 				})
 				.OnNext(o =>{
-					successCallback(true);
+					if (msg == "start") successCallback(true);
 				});
 
 			// Children run in the order they are attached: install detection, cloud init, server
