@@ -307,7 +307,11 @@ public class GameManager : MonoBehaviour
 		balloon = (GameObject)Instantiate (Resources.Load ("Balloons/" + balloonName, typeof(GameObject)));
 		balloon.name = "Balloon";
 
-		gameStartPos = GameObject.Find ("startPoint").transform.position;
+		// The start platform is dropped once five platforms lie ahead of it (a run resumed at a
+		// later checkpoint), so a balloon chosen afterwards keeps the start position found first.
+		GameObject startPoint = GameObject.Find ("startPoint");
+		if (startPoint != null)
+			gameStartPos = startPoint.transform.position;
 		// Reset with the position so the first delta in Update is not the jump from the old
 		// balloon.
 		oldBallonX = gameStartPos.x;

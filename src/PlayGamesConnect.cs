@@ -49,6 +49,7 @@ public class PlayGamesConnect : MonoBehaviour
 	
 	private void LoginToClanOfTheCloud ()
 	{
+		ClanOfTheCloudInitializer.LoginToClanOfTheCloud (LoginNetwork.GooglePlayGames, Social.localUser.id, ((PlayGamesLocalUser)Social.localUser).accessToken).Done (logged => GoPlay ());
 	}
 
 	private Promise<bool> FetchFriends() {

@@ -22,6 +22,7 @@ public class TestTimeout : MonoBehaviour
         {
             Debug.Log("is timeouted "+delay);
         })
+        .StartTimeout()
         .OnSuccess(result =>
         {
             Debug.Log("success");

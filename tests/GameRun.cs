@@ -17,7 +17,8 @@ static class GameRun
 {
 	public static readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
-	static GameRun()
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void Settings()
 	{
 		Directory.CreateDirectory(Folder);
 		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Folder, "playerprefs.txt"));
@@ -42,6 +43,7 @@ static class GameRun
 			}
 		}
 		SetStatic(typeof(InAppPurchase), "__initialized", false);
+		SetStatic(typeof(InAppPurchase), "products", null);
 		SocialInitializer.primaryStatus = SocialInitializer.PrimaryStatus.notConnected;
 		SocialInitializer.facebookStatus = SocialInitializer.FacebookStatus.notConnected;
 		foreach (string name in new[] { "Cloud", "Gamer", "GamerProfile", "cotcGameObject", "isLogged", "isOldUser", "newUserChecked" })

@@ -1,6 +1,9 @@
 // Stand-in for the Heyzap ads SDK: start, interstitial, rewarded (incentivized) video and banner.
 // An ad is available once fetched; Show tells the display listener "show", then how it ended, and
-// consumes the ad. Tests may read or set the public static state.
+// consumes the ad. The banner logs when it appears or goes (Debug.Log), as the device's screen
+// would show it. Tests may read or set the public static state.
+using UnityEngine;
+
 namespace Heyzap
 {
 	public static class HeyzapAds
@@ -126,11 +129,13 @@ namespace Heyzap
 		{
 			Showing = true;
 			Position = options.Position;
+			Debug.Log("BANNER shown at the " + Position);
 		}
 
 		public static void Hide()
 		{
 			Showing = false;
+			Debug.Log("BANNER hidden");
 		}
 	}
 }

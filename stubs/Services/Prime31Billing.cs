@@ -1,8 +1,10 @@
 // Stand-in for the Prime31 in-app billing plug-in (IAP, GoogleIAB, GoogleIABManager).
 // Billing answers unpaid: product data for the ids asked about, no purchase succeeds and nothing
-// is owned, unless a test sets the public static hooks of IAP. Answers are given at once.
+// is owned, unless a test sets the public static hooks of IAP. Answers are given at once; each
+// purchase answer is logged (Debug.Log), as the store's dialog would show it.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Prime31
 {
@@ -131,6 +133,7 @@ namespace Prime31
 			{
 				return;
 			}
+			Debug.Log("BILLING purchase of " + productId + (PurchasesSucceed ? ": paid" : ": not paid"));
 			if (!PurchasesSucceed)
 			{
 				completion(false, "purchase of " + productId + " not paid");

@@ -1,6 +1,8 @@
 // Stand-in for the Prime31 Etcetera plug-in's local notification scheduler (the device's).
 // Scheduled notifications are kept, with their ids, until cancelled; tests read EtceteraAndroid.Scheduled.
+// Scheduling and cancelling are logged (Debug.Log), as the device would list them.
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Prime31
 {
@@ -34,12 +36,16 @@ namespace Prime31
 		{
 			lastId++;
 			Scheduled[lastId] = config;
+			Debug.Log("NOTIFICATION #" + lastId + " scheduled in " + config.secondsFromNow + " s: " + config.title + " - " + config.subtitle);
 			return lastId;
 		}
 
 		public static void cancelNotification(int notificationId)
 		{
-			Scheduled.Remove(notificationId);
+			if (Scheduled.Remove(notificationId))
+			{
+				Debug.Log("NOTIFICATION #" + notificationId + " cancelled");
+			}
 		}
 	}
 }

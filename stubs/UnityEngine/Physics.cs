@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: plain 2D physics. At each fixed step the moves asked of bodies are
-// applied, then overlapping world-space BoxCollider2D boxes send trigger or collision messages.
+// Stand-in for the Unity engine: plain 2D physics. At each fixed step the moves asked of bodies and
+// their constant forces are applied, then overlapping world-space BoxCollider2D boxes send trigger
+// or collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -23,7 +24,8 @@ namespace UnityEngine
 		}
 	}
 
-	// Kept as data.
+	// A body that is not kinematic drifts along this force, turned with the body, at its length in
+	// units a second (plain: no mass, no speed kept from step to step).
 	public class ConstantForce2D : Behaviour
 	{
 		public Vector2 relativeForce;
@@ -45,6 +47,9 @@ namespace UnityEngine
 			Vector3 s = transform.lossyScale;
 			Vector2 c = transform.TransformPoint(offset);
 			Vector2 h = new Vector2(Math.Abs(size.x * s.x) / 2, Math.Abs(size.y * s.y) / 2);
+			// A turned box takes the upright box around it.
+			double a = transform.eulerAngles.z * Math.PI / 180, cos = Math.Abs(Math.Cos(a)), sin = Math.Abs(Math.Sin(a));
+			h = new Vector2((float)(cos * h.x + sin * h.y), (float)(sin * h.x + cos * h.y));
 			min = c - h;
 			max = c + h;
 		}
@@ -144,6 +149,11 @@ namespace UnityEngine
 					Vector3 p = rb.moveTo.Value;
 					p.z = go.transform.position.z;
 					go.transform.position = p;
+				}
+				ConstantForce2D cf = rb != null && !rb.isKinematic ? go.GetComponent<ConstantForce2D>() : null;
+				if (cf != null && cf.enabled)
+				{
+					go.transform.position += go.transform.rotation * (Vector3)(cf.relativeForce * 0.02f);
 				}
 				if (rb != null && rb.turnTo.HasValue)
 				{

@@ -107,6 +107,7 @@ namespace elvevo.chain {
 			retryTimer.Elapsed += (object source, System.Timers.ElapsedEventArgs args) => {
 				
 				Log("retrying");
+				this.todoCount++;
 				this.todo();
 			};
 			retryTimer.AutoReset = false;

@@ -53,6 +53,7 @@ namespace elvevo.inAppPurchase
                         Retry();
                     }
                 )
+                .StartTimeout()
                 .OnFail(error =>
                     {
                         Retry();
@@ -76,6 +77,7 @@ namespace elvevo.inAppPurchase
                         Retry();
                     }
                 )
+                .StartTimeout()
                 .OnFail(error =>
                     {
                         Retry();
