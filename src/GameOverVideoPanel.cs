@@ -116,8 +116,6 @@ public class GameOverVideoPanel : UIBase {
 		videoWatched = true;
 		// Award 15 jewels, e.g. 70 held against a 100 price leaves 15 to go.
 		GameStatic.jewelsCount.Inc (15);
-        int price = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
-        GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + price;
 		// Slides the watch prompt off-screen to the left to show the reward was taken.
 		TweenPosition.Begin (this.transform.Find ("videoElement/watchContent").gameObject, 0.4f, new Vector3 (-1013.64f, 0, 0));
 
@@ -131,6 +129,8 @@ public class GameOverVideoPanel : UIBase {
 
                         GetChildComponent<NewFreeBalloonElement>("newFreeBalloonElement").Open(balloonData);
 						}
+        int price = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
+        GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + price;
 	}
 
 	void onClickPlay()

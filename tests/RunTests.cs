@@ -322,7 +322,7 @@ public class RunTests : IDisposable
 	{
 		GameRun.Start();
 		int skin = new System.Random(GameStatic.RND_SEED).Next(3);
-		TerrainMaterialSwitcher look = GameObject.Find("terrainSwitcher").GetComponent<TerrainMaterialSwitcher>();
+		TerrainMaterialSwitcher look = Assert.Single(UnityEngine.Object.FindObjectsOfType<TerrainMaterialSwitcher>());
 		Assert.Equal("border" + skin, look.borderMaterial.mainTexture.name);
 		Assert.Equal("fill" + skin, look.fillMaterial.mainTexture.name);
 		Assert.Equal(look.darkMountainColor, GameObject.Find("mountains/dark").GetComponent<SpriteRenderer>().color);

@@ -23,10 +23,7 @@ public class ScreenTests
 	// Starts the game for a player who has the given lives left.
 	static void Begin(int lives = 15, bool signInFails = false)
 	{
-		_ = GameRun.Folder;
 		PlayerPrefs.SetInt("livesCount", lives);
-		// A new process registers each product once: billing then prices and restores these.
-		GameRun.SetStatic(typeof(InAppPurchase), "products", null);
 		GameRun.Start(signInFails);
 	}
 
@@ -161,6 +158,7 @@ public class ScreenTests
 		Begin();
 		WaitTill(91);
 		float next = Time.realtimeSinceStartup + 95;
+		// Jewels gathered earlier (this course has none to pick up): 20 short of the price.
 		GameStatic.jewelsCount.SetValue(Price - 20);
 		Assert.Equal("GameOverVideoPanel", Fall());
 		Assert.Equal(JewelsLeft(20), Txt("GameOverVideoPanel/jewelElement/jewelLeftField"));
@@ -514,7 +512,6 @@ public class ScreenTests
 	[Fact]
 	public void TweenyRunsStepsInOrderWithEasingsRestartsAndDropsTheQueueWhenDone()
 	{
-		_ = GameRun.Folder;
 		Engine.Start("TweenyTest");
 		Engine.Frame();
 		List<string> log = new List<string>();
@@ -569,7 +566,6 @@ public class ScreenTests
 	[Fact]
 	public void TweenyTestSceneLoopsTheSphereThroughItsTweens()
 	{
-		_ = GameRun.Folder;
 		Engine.Start("TweenyTest");
 		Transform sphere = GameObject.Find("Sphere").transform;
 		List<Vector3> at = new List<Vector3>();

@@ -40,7 +40,7 @@ namespace tweeny {
 		/// </summary>
 		private static float BounceLogic(float val) {
 			if (val < 0.363636f) {
-				val = 7.5685f * val * val;
+				val = 7.5625f * val * val;
 			} else if (val < 0.727272f) {
 				float n1 = 7.5625f;
 				float tmp = val - 0.545454f;
