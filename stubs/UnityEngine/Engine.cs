@@ -88,15 +88,7 @@ namespace UnityEngine
 				{
 					Guard(a);
 				}
-				foreach (Component c in Live())
-				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && mb.needsStart && mb.isActiveAndEnabled && !mb.destroyed)
-					{
-						mb.needsStart = false;
-						Call(mb, "Start");
-					}
-				}
+				RunStarts();
 				fixedAccum += dt * Time.timeScale;
 				inFixed = true;
 				while (fixedAccum >= 0.02 - 1e-9)
@@ -135,6 +127,20 @@ namespace UnityEngine
 					KeyValuePair<string, LoadSceneMode> l = loads[0];
 					loads.RemoveAt(0);
 					LoadNow(l.Key, l.Value);
+				}
+			}
+		}
+
+		// Start runs before anything else of a frame reaches a new component, input included.
+		static void RunStarts()
+		{
+			foreach (Component c in Live())
+			{
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb != null && mb.needsStart && mb.isActiveAndEnabled && !mb.destroyed)
+				{
+					mb.needsStart = false;
+					Call(mb, "Start");
 				}
 			}
 		}
@@ -190,6 +196,7 @@ namespace UnityEngine
 		{
 			lock (Sync)
 			{
+				RunStarts();
 				GameObject go = FindPath(path);
 				if (go == null || !go.activeInHierarchy)
 				{
