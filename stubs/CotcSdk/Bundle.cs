@@ -31,12 +31,6 @@ namespace CotcSdk
 			value = v;
 		}
 
-		public Bundle(int v)
-		{
-			type = DataType.Integer;
-			value = (long)v;
-		}
-
 		public Bundle(long v)
 		{
 			type = DataType.Integer;
@@ -174,17 +168,7 @@ namespace CotcSdk
 			return new Bundle(v);
 		}
 
-		public static implicit operator Bundle(int v)
-		{
-			return new Bundle(v);
-		}
-
 		public static implicit operator Bundle(long v)
-		{
-			return new Bundle(v);
-		}
-
-		public static implicit operator Bundle(double v)
 		{
 			return new Bundle(v);
 		}
@@ -235,11 +219,6 @@ namespace CotcSdk
 				return (long)b.value;
 			}
 			return (long)(double)b;
-		}
-
-		public static implicit operator int(Bundle b)
-		{
-			return (int)(long)b;
 		}
 
 		public static implicit operator bool(Bundle b)

@@ -47,6 +47,19 @@ namespace CotcSdk
 		}
 	}
 
+	// What the methods of a gamer kept per domain share: the gamer and the domain ("private" when none is given).
+	public class DomainMethods
+	{
+		internal readonly Gamer gamer;
+		internal readonly string domain;
+
+		internal DomainMethods(Gamer gamer, string domain)
+		{
+			this.gamer = gamer;
+			this.domain = Server.Domain(domain);
+		}
+	}
+
 	public class GamerProfileMethods
 	{
 		readonly Gamer gamer;
@@ -77,15 +90,10 @@ namespace CotcSdk
 	}
 
 	// Key/value properties per domain: gamers/<id>/properties/<domain>/<key>.
-	public class GamerProperties
+	public class GamerProperties : DomainMethods
 	{
-		readonly Gamer gamer;
-		readonly string domain;
-
-		internal GamerProperties(Gamer gamer, string domain)
+		internal GamerProperties(Gamer gamer, string domain) : base(gamer, domain)
 		{
-			this.gamer = gamer;
-			this.domain = Server.Domain(domain);
 		}
 
 		public GamerProperties Domain(string domain)
@@ -119,15 +127,10 @@ namespace CotcSdk
 	}
 
 	// Binary keys per domain: the bytes go to a file next to the data file, the key keeps its file:// address.
-	public class GamerVfs
+	public class GamerVfs : DomainMethods
 	{
-		readonly Gamer gamer;
-		readonly string domain;
-
-		internal GamerVfs(Gamer gamer, string domain)
+		internal GamerVfs(Gamer gamer, string domain) : base(gamer, domain)
 		{
-			this.gamer = gamer;
-			this.domain = Server.Domain(domain);
 		}
 
 		public GamerVfs Domain(string domain)
@@ -218,15 +221,10 @@ namespace CotcSdk
 	}
 
 	// Friends per domain (gamers/<id>/friends/<domain>/<friendId> = true) and events sent to gamers.
-	public class GamerCommunity
+	public class GamerCommunity : DomainMethods
 	{
-		readonly Gamer gamer;
-		readonly string domain;
-
-		internal GamerCommunity(Gamer gamer, string domain)
+		internal GamerCommunity(Gamer gamer, string domain) : base(gamer, domain)
 		{
-			this.gamer = gamer;
-			this.domain = Server.Domain(domain);
 		}
 
 		public GamerCommunity Domain(string domain)
@@ -377,14 +375,7 @@ namespace CotcSdk
 			}
 			foreach (Bundle m in messages)
 			{
-				try
-				{
-					handler(this, new EventLoopArgs(m));
-				}
-				catch (Exception e)
-				{
-					Promise.Report(e);
-				}
+				Promise.Guard(() => handler(this, new EventLoopArgs(m)));
 			}
 		}
 	}
@@ -392,7 +383,6 @@ namespace CotcSdk
 	public enum ScoreOrder
 	{
 		HighToLow,
-		LowToHigh
 	}
 
 	public class PostedGameScore
@@ -415,15 +405,10 @@ namespace CotcSdk
 	}
 
 	// Leaderboards per domain and board: leaderboards/<domain>/<board> = { order, scores: { gamerId: { score, info, time } } }.
-	public class GamerScores
+	public class GamerScores : DomainMethods
 	{
-		readonly Gamer gamer;
-		readonly string domain;
-
-		internal GamerScores(Gamer gamer, string domain)
+		internal GamerScores(Gamer gamer, string domain) : base(gamer, domain)
 		{
-			this.gamer = gamer;
-			this.domain = Server.Domain(domain);
 		}
 
 		public GamerScores Domain(string domain)

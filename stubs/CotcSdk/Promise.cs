@@ -69,6 +69,19 @@ namespace CotcSdk
 				Common.LogError("Unhandled promise exception: " + e);
 			}
 		}
+
+		// Runs a callback; what it throws is reported.
+		internal static void Guard(Action callback)
+		{
+			try
+			{
+				callback();
+			}
+			catch (Exception e)
+			{
+				Report(e);
+			}
+		}
 	}
 
 	// Settled once; callbacks added after settling run at once, on the caller's thread.
@@ -115,14 +128,7 @@ namespace CotcSdk
 					next.Resolve(value);
 					return;
 				}
-				try
-				{
-					handler(error);
-				}
-				catch (Exception e)
-				{
-					Promise.Report(e);
-				}
+				Promise.Guard(() => handler(error));
 				next.Settle(2, default(T), error, true);
 			});
 			return next;
@@ -140,14 +146,7 @@ namespace CotcSdk
 					}
 					return;
 				}
-				try
-				{
-					action(value);
-				}
-				catch (Exception e)
-				{
-					Promise.Report(e);
-				}
+				Promise.Guard(() => action(value));
 			});
 		}
 

@@ -10,8 +10,8 @@ namespace Heyzap
 	{
 		public const int FLAG_NO_OPTIONS = 0;
 
-		/// <summary>Publisher id given to Start; null before Start.</summary>
-		public static string PublisherId;
+		// Publisher id given to Start; null before Start.
+		internal static string PublisherId;
 
 		/// <summary>Starts the SDK; interstitials are fetched automatically from here on.</summary>
 		public static void Start(string publisherId, int flags)
@@ -21,13 +21,14 @@ namespace Heyzap
 		}
 	}
 
-	public static class HZInterstitialAd
+	// What the two full-screen ads share; each ad type T has its own static state.
+	public abstract class HZFullScreenAd<T>
 	{
 		public delegate void AdDisplayListener(string adState, string adTag);
 
-		/// <summary>True while a fetched interstitial waits to be shown.</summary>
+		/// <summary>True while a fetched ad waits to be shown.</summary>
 		public static bool Ready;
-		/// <summary>Number of interstitials shown.</summary>
+		/// <summary>Number of ads shown.</summary>
 		public static int ShownCount;
 		static AdDisplayListener listener;
 
@@ -41,19 +42,19 @@ namespace Heyzap
 			return Ready;
 		}
 
-		public static void Show()
+		// Tells "show" then how the ad ended, or "failed" (returning false) when none was fetched.
+		protected static bool Show(string ending)
 		{
 			if (!Ready)
 			{
 				Tell("failed");
-				return;
+				return false;
 			}
 			Ready = false;
 			ShownCount++;
 			Tell("show");
-			Tell("hide");
-			// automatic fetching (on since HeyzapAds.Start) loads the next one
-			Ready = HeyzapAds.PublisherId != null;
+			Tell(ending);
+			return true;
 		}
 
 		static void Tell(string state)
@@ -65,50 +66,28 @@ namespace Heyzap
 		}
 	}
 
-	public static class HZIncentivizedAd
+	public sealed class HZInterstitialAd : HZFullScreenAd<HZInterstitialAd>
 	{
-		public delegate void AdDisplayListener(string adState, string adTag);
-
-		/// <summary>True while a fetched rewarded video waits to be shown.</summary>
-		public static bool Ready;
-		/// <summary>Number of rewarded videos shown.</summary>
-		public static int ShownCount;
-		static AdDisplayListener listener;
-
-		public static void SetDisplayListener(AdDisplayListener l)
+		public static void Show()
 		{
-			listener = l;
+			if (Show("hide"))
+			{
+				// automatic fetching (on since HeyzapAds.Start) loads the next one
+				Ready = HeyzapAds.PublisherId != null;
+			}
 		}
+	}
 
+	public sealed class HZIncentivizedAd : HZFullScreenAd<HZIncentivizedAd>
+	{
 		public static void Fetch()
 		{
 			Ready = true;
 		}
 
-		public static bool IsAvailable()
-		{
-			return Ready;
-		}
-
 		public static void Show()
 		{
-			if (!Ready)
-			{
-				Tell("failed");
-				return;
-			}
-			Ready = false;
-			ShownCount++;
-			Tell("show");
-			Tell("incentivized_result_complete");
-		}
-
-		static void Tell(string state)
-		{
-			if (listener != null)
-			{
-				listener(state, "default");
-			}
+			Show("incentivized_result_complete");
 		}
 	}
 

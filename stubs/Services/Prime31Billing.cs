@@ -64,7 +64,6 @@ namespace Prime31
 		/// <summary>Test hook: store price per product id; ids not listed cost DefaultPrice.</summary>
 		public static Dictionary<string, string> Prices = new Dictionary<string, string>();
 		public static string DefaultPrice = "$0.99";
-		public static string CurrencyCode = "USD";
 		/// <summary>Ids of every purchase asked for, in order.</summary>
 		public static List<string> PurchaseRequests = new List<string>();
 
@@ -111,7 +110,7 @@ namespace Prime31
 				{
 					price = DefaultPrice;
 				}
-				products.Add(new IAPProduct { productId = id, price = price, currencyCode = CurrencyCode });
+				products.Add(new IAPProduct { productId = id, price = price, currencyCode = "USD" });
 			}
 			completion(products);
 		}

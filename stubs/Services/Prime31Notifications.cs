@@ -11,7 +11,6 @@ namespace Prime31
 		public long secondsFromNow;
 		public string title;
 		public string subtitle;
-		public string tickerText;
 		public string groupKey;
 		public string largeIcon;
 		public string smallIcon;
@@ -21,7 +20,6 @@ namespace Prime31
 			this.secondsFromNow = secondsFromNow;
 			this.title = title;
 			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 

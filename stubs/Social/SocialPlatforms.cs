@@ -1,5 +1,5 @@
-// Stand-in for Unity's social API: the static class UnityEngine.Social and the UnityEngine.SocialPlatforms
-// interfaces, with a local platform that signs in the player named by SOCIAL_PLAYER (default "player1";
+// Stand-in for Unity's social API: the static class UnityEngine.Social and, in UnityEngine.SocialPlatforms,
+// IUserProfile and a local platform that signs in the player named by SOCIAL_PLAYER (default "player1";
 // SOCIAL_SIGNIN_FAIL=1 makes sign-in fail) and keeps achievements, scores and friends in memory.
 // SignInStandIn holds what tests read and set; it is no part of any SDK.
 using System;
@@ -10,9 +10,9 @@ namespace UnityEngine
 {
 	public static class Social
 	{
-		static ISocialPlatform active;
+		static LocalPlatform active;
 
-		public static ISocialPlatform Active
+		public static LocalPlatform Active
 		{
 			get
 			{
@@ -28,7 +28,7 @@ namespace UnityEngine
 			}
 		}
 
-		public static ILocalUser localUser
+		public static LocalUser localUser
 		{
 			get { return Active.localUser; }
 		}
@@ -58,22 +58,6 @@ namespace UnityEngine.SocialPlatforms
 		string userName { get; }
 	}
 
-	public interface ILocalUser : IUserProfile
-	{
-		Texture2D image { get; }
-		IUserProfile[] friends { get; }
-		void Authenticate(Action<bool> callback);
-		void LoadFriends(Action<bool> callback);
-	}
-
-	public interface ISocialPlatform
-	{
-		ILocalUser localUser { get; }
-		void ReportProgress(string achievementID, double progress, Action<bool> callback);
-		void ReportScore(long score, string board, Action<bool> callback);
-		void ShowAchievementsUI();
-	}
-
 	// What the tests read and set.
 	public static class SignInStandIn
 	{
@@ -85,7 +69,7 @@ namespace UnityEngine.SocialPlatforms
 		public static List<(string id, string userName)> Friends = new List<(string id, string userName)>();
 		// Friends that FB.API("/me/friends") returns, a page of FacebookPageSize at a time.
 		public static List<(string id, string first_name, string last_name, string name)> FacebookFriends = new List<(string id, string first_name, string last_name, string name)>();
-		public static int FacebookPageSize = 2;
+		internal const int FacebookPageSize = 2;
 		// App invite links sent through FB.Mobile.AppInvite.
 		public static List<string> Invites = new List<string>();
 		// Platform screens asked for: "achievements", "leaderboard <id>".
@@ -140,7 +124,7 @@ namespace UnityEngine.SocialPlatforms
 		public string userName { get; set; }
 	}
 
-	public class LocalUser : ILocalUser
+	public class LocalUser
 	{
 		internal bool signedIn;
 		Texture2D picture;
@@ -195,7 +179,7 @@ namespace UnityEngine.SocialPlatforms
 	}
 
 	// The platform Social answers with until one is activated (Game Center on a device).
-	public class LocalPlatform : ISocialPlatform
+	public class LocalPlatform
 	{
 		internal readonly LocalUser user;
 
@@ -204,7 +188,7 @@ namespace UnityEngine.SocialPlatforms
 			this.user = user;
 		}
 
-		public ILocalUser localUser
+		public LocalUser localUser
 		{
 			get { return user; }
 		}

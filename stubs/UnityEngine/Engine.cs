@@ -101,7 +101,7 @@ namespace UnityEngine
 				Each("Update");
 				foreach (Coroutine co in coroutines.ToArray())
 				{
-					if (co.done || !Alive(co.owner) || !co.owner.gameObject.activeInHierarchy)
+					if (co.done || !Object.Alive(co.owner) || !co.owner.gameObject.activeInHierarchy)
 					{
 						co.done = true;
 					}
@@ -218,7 +218,7 @@ namespace UnityEngine
 					foreach (IPointerDownHandler h in t.GetComponents<IPointerDownHandler>())
 					{
 						done = true;
-						Guard(() => h.OnPointerDown(new PointerEventData(Object.FindObjectOfType<EventSystem>())));
+						Guard(() => h.OnPointerDown(new PointerEventData()));
 					}
 				}
 				for (Transform t = go.transform; t != null; t = t.parent)
@@ -342,11 +342,6 @@ namespace UnityEngine
 		}
 
 		// ---- object lists ----
-
-		internal static bool Alive(Object o)
-		{
-			return Object.Alive(o);
-		}
 
 		internal static void Register(GameObject go)
 		{
@@ -599,7 +594,7 @@ namespace UnityEngine
 
 		static void DestroyNow(Object obj)
 		{
-			if (!Alive(obj))
+			if (!Object.Alive(obj))
 			{
 				return;
 			}

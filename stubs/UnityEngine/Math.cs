@@ -40,24 +40,9 @@ namespace UnityEngine
 			return new Vector2(a.x * d, a.y * d);
 		}
 
-		public static Vector2 operator *(float d, Vector2 a)
-		{
-			return new Vector2(a.x * d, a.y * d);
-		}
-
 		public static Vector2 operator /(Vector2 a, float d)
 		{
 			return new Vector2(a.x / d, a.y / d);
-		}
-
-		public static bool operator ==(Vector2 a, Vector2 b)
-		{
-			return a.x == b.x && a.y == b.y;
-		}
-
-		public static bool operator !=(Vector2 a, Vector2 b)
-		{
-			return !(a == b);
 		}
 
 		public static implicit operator Vector3(Vector2 v)
@@ -68,16 +53,6 @@ namespace UnityEngine
 		public static implicit operator Vector2(Vector3 v)
 		{
 			return new Vector2(v.x, v.y);
-		}
-
-		public override bool Equals(object o)
-		{
-			return o is Vector2 && this == (Vector2)o;
-		}
-
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2);
 		}
 
 		public override string ToString()
@@ -95,10 +70,6 @@ namespace UnityEngine
 			this.x = x;
 			this.y = y;
 			this.z = z;
-		}
-
-		public Vector3(float x, float y) : this(x, y, 0)
-		{
 		}
 
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
@@ -135,39 +106,15 @@ namespace UnityEngine
 			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		}
 
-		public static Vector3 operator -(Vector3 a)
-		{
-			return new Vector3(-a.x, -a.y, -a.z);
-		}
-
 		public static Vector3 operator *(Vector3 a, float d)
 		{
 			return new Vector3(a.x * d, a.y * d, a.z * d);
 		}
 
-		public static Vector3 operator *(float d, Vector3 a)
-		{
-			return new Vector3(a.x * d, a.y * d, a.z * d);
-		}
-
-		public static Vector3 operator /(Vector3 a, float d)
-		{
-			return new Vector3(a.x / d, a.y / d, a.z / d);
-		}
-
-		public static bool operator ==(Vector3 a, Vector3 b)
-		{
-			return (a - b).magnitude < 1e-5f;
-		}
-
-		public static bool operator !=(Vector3 a, Vector3 b)
-		{
-			return !(a == b);
-		}
-
+		// Equal when less than 1e-5 apart.
 		public override bool Equals(object o)
 		{
-			return o is Vector3 && this == (Vector3)o;
+			return o is Vector3 && (this - (Vector3)o).magnitude < 1e-5f;
 		}
 
 		public override int GetHashCode()
@@ -282,10 +229,6 @@ namespace UnityEngine
 			this.a = a;
 		}
 
-		public Color(float r, float g, float b) : this(r, g, b, 1)
-		{
-		}
-
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color red { get { return new Color(1, 0, 0, 1); } }
 		public static Color green { get { return new Color(0, 1, 0, 1); } }
@@ -299,26 +242,6 @@ namespace UnityEngine
 		public static implicit operator Color(Color32 c)
 		{
 			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-		}
-
-		public static bool operator ==(Color x, Color y)
-		{
-			return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-		}
-
-		public static bool operator !=(Color x, Color y)
-		{
-			return !(x == y);
-		}
-
-		public override bool Equals(object o)
-		{
-			return o is Color && this == (Color)o;
-		}
-
-		public override int GetHashCode()
-		{
-			return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode();
 		}
 
 		public override string ToString()
@@ -424,14 +347,9 @@ namespace UnityEngine
 			return a < b ? a : b;
 		}
 
-		public static float Clamp(float v, float min, float max)
-		{
-			return v < min ? min : v > max ? max : v;
-		}
-
 		public static float Clamp01(float v)
 		{
-			return Clamp(v, 0, 1);
+			return v < 0 ? 0 : v > 1 ? 1 : v;
 		}
 
 		public static float Lerp(float a, float b, float t)

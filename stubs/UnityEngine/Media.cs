@@ -38,11 +38,6 @@ namespace UnityEngine
 			Vector3 p = transform.position;
 			return new Vector3((w.x - p.x) / (2 * orthographicSize * aspect) + 0.5f, (w.y - p.y) / (2 * orthographicSize) + 0.5f, w.z - p.z);
 		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 s)
-		{
-			return ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
-		}
 	}
 
 	public class SpriteRenderer : Component
@@ -54,7 +49,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Color color = Color.white;
-		public Texture mainTexture;
+		public Texture2D mainTexture;
 
 		public void SetColor(string propertyName, Color c)
 		{
@@ -65,15 +60,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class Texture : Object
+	public enum TextureFormat { ARGB32 }
+
+	public class Texture2D : Object
 	{
 		public int width, height;
-	}
 
-	public enum TextureFormat { ARGB32, RGBA32, RGB24 }
-
-	public class Texture2D : Texture
-	{
 		public Texture2D(int width, int height)
 		{
 			this.width = width;

@@ -102,7 +102,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum SendMessageOptions { DontRequireReceiver }
 
 	public sealed class GameObject : Object
 	{
@@ -146,11 +146,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component 
 		{
 			return (T)Engine.AddComponent(this, typeof(T));
-		}
-
-		public Component AddComponent(Type type)
-		{
-			return Engine.AddComponent(this, type);
 		}
 
 		public T GetComponent<T>()
@@ -203,14 +198,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
 		public static GameObject Find(string name)
 		{
 			return Engine.Find(name);
@@ -231,24 +218,15 @@ namespace UnityEngine
 			return go.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return go.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return go.GetComponents<T>();
 		}
 
-		public T GetComponentInParent<T>()
+		// Only DontRequireReceiver is asked for: no receiver is no error.
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			return go.GetComponentInParent<T>();
-		}
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			go.SendMessage(methodName, value, options);
+			Engine.Send(go, methodName, value);
 		}
 	}
 
@@ -376,11 +354,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 
@@ -390,7 +364,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal Vector2? moveTo;
 		internal float? turnTo;
 
-		public Vector2 position { get { return transform.position; } }
 		public void MovePosition(Vector2 p)
 		{
 			moveTo = p;
@@ -35,7 +34,7 @@ namespace UnityEngine
 	{
 		public bool isTrigger;
 		public Vector2 offset;
-		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
+		public Rigidbody2D attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody2D>(); } }
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -70,7 +69,6 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider;
-		public Vector2 point;
 		public float distance;
 		public static implicit operator bool(RaycastHit2D hit)
 		{
@@ -114,7 +112,7 @@ namespace UnityEngine
 					float near = 0, far = distance;
 					if (Slab(origin.x, d.x, min.x, max.x, ref near, ref far) && Slab(origin.y, d.y, min.y, max.y, ref near, ref far) && near < best.distance + (best.collider == null ? 1e-6f : 0))
 					{
-						best = new RaycastHit2D { collider = b, distance = near, point = origin + d * near };
+						best = new RaycastHit2D { collider = b, distance = near };
 					}
 				}
 				if (best.collider == null)

@@ -24,13 +24,10 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None, Backspace, Tab, Return, Escape, Space, Delete, UpArrow, DownArrow, RightArrow, LeftArrow, Menu,
-		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Mouse0, Mouse1, Mouse2
+		Escape
 	}
 
-	// Fed by the host: Fire1 (and mouse button 0) through Engine.Hold/Release, keys through Engine.Key.
+	// Fed by the host: Fire1 through Engine.Hold/Release, keys through Engine.Key.
 	public static class Input
 	{
 		public static bool GetButtonDown(string name)
@@ -43,34 +40,9 @@ namespace UnityEngine
 			return name == "Fire1" && Engine.frame == Engine.fireUp;
 		}
 
-		public static bool GetButton(string name)
-		{
-			return name == "Fire1" && Engine.fireDown >= 0 && Engine.fireDown <= Engine.frame && (Engine.fireUp < Engine.fireDown || Engine.frame < Engine.fireUp);
-		}
-
-		public static bool GetMouseButtonDown(int button)
-		{
-			return button == 0 && GetButtonDown("Fire1");
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return button == 0 && GetButtonUp("Fire1");
-		}
-
-		public static bool GetMouseButton(int button)
-		{
-			return button == 0 && GetButton("Fire1");
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return Engine.KeyFrame(key) == Engine.frame;
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return Engine.KeyFrame(key) + 1 == Engine.frame;
 		}
 	}
 
@@ -140,7 +112,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Lines of kind (i, f or s), key and value, tab separated, with \\, \t and \n escaped.
+		// Lines of kind (i or s), key and value, tab separated, with \\, \t and \n escaped.
 		internal static void Reload()
 		{
 			lock (Engine.Sync)
@@ -158,7 +130,7 @@ namespace UnityEngine
 						continue;
 					}
 					string key = Unescape(p[1]), v = Unescape(p[2]);
-					data[key] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+					data[key] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
 				}
 			}
 		}
@@ -198,22 +170,12 @@ namespace UnityEngine
 			Set(key, value);
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			Set(key, value);
-		}
-
 		public static void SetString(string key, string value)
 		{
 			Set(key, value ?? "");
 		}
 
 		public static int GetInt(string key, int defaultValue = 0)
-		{
-			return Get(key, defaultValue);
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0)
 		{
 			return Get(key, defaultValue);
 		}
@@ -238,8 +200,8 @@ namespace UnityEngine
 				StringBuilder sb = new StringBuilder();
 				foreach (KeyValuePair<string, object> kv in Data)
 				{
-					string kind = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-					string v = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+					string kind = kv.Value is int ? "i" : "s";
+					string v = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 					sb.Append(kind).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(v)).Append('\n');
 				}
 				File.WriteAllText(FilePath, sb.ToString());

@@ -152,23 +152,12 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-	public interface IEventSystemHandler
-	{
-	}
-
-	public interface IPointerDownHandler : IEventSystemHandler
+	public interface IPointerDownHandler
 	{
 		void OnPointerDown(PointerEventData eventData);
 	}
 
-	public class EventSystem : Behaviour
-	{
-	}
-
 	public class PointerEventData
 	{
-		public PointerEventData(EventSystem eventSystem)
-		{
-		}
 	}
 }
