@@ -1,14 +1,10 @@
-// Stand-in for the Google Analytics V4 asset script: events logged are kept in a list tests can read.
-using System.Collections.Generic;
+// Stand-in for the Google Analytics V4 asset script: each event logged is written to the log.
 using UnityEngine;
 
 public class GoogleAnalyticsV4 : MonoBehaviour
 {
-	/// <summary>Every event logged, as "category/action/label/value".</summary>
-	public static List<string> Events = new List<string>();
-
 	public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
 	{
-		Events.Add(eventCategory + "/" + eventAction + "/" + eventLabel + "/" + value);
+		Debug.Log("ANALYTICS " + eventCategory + "/" + eventAction + "/" + eventLabel + "/" + value);
 	}
 }
