@@ -36,7 +36,16 @@ static class Program
 			case "quit": Engine.Quit(); break;
 			case "show": Show(); break;
 			case "tap":
-				if (!Engine.Tap(arg))
+				int cut = arg.LastIndexOf(' '), nth;
+				if (cut > 0 && int.TryParse(arg.Substring(cut + 1), out nth))
+				{
+					arg = arg.Substring(0, cut);
+				}
+				else
+				{
+					nth = 1;
+				}
+				if (!Engine.Tap(arg, nth))
 				{
 					Console.Error.WriteLine("tap: nothing to tap at " + arg);
 				}

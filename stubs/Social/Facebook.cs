@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): init, login of the player named by
 // SOCIAL_PLAYER (SOCIAL_SIGNIN_FAIL=1 makes it fail), the Graph call "/me/friends" answered page by page
-// from SignInStandIn.FacebookFriends, and app invites recorded in SignInStandIn.Invites.
+// from SignInStandIn.FacebookFriends and the players listed in SOCIAL_FRIENDS, and app invites recorded in
+// SignInStandIn.Invites and logged ("FACEBOOK invite ...").
 using System;
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
@@ -137,7 +138,15 @@ namespace Facebook.Unity
 			else
 			{
 				// Friends are listed only when the login asked for user_friends.
-				var all = token.permissions.Contains("user_friends") ? SignInStandIn.FacebookFriends : new List<(string id, string first_name, string last_name, string name)>();
+				var all = new List<(string id, string first_name, string last_name, string name)>();
+				if (token.permissions.Contains("user_friends"))
+				{
+					all.AddRange(SignInStandIn.FacebookFriends);
+					foreach (string name in SignInStandIn.SettingFriends)
+					{
+						all.Add((name, name, "", name));
+					}
+				}
 				var data = new List<Dictionary<string, string>>();
 				for (int i = offset; i < all.Count && i < offset + SignInStandIn.FacebookPageSize; i++)
 				{
@@ -167,6 +176,7 @@ namespace Facebook.Unity
 					else
 					{
 						SignInStandIn.Invites.Add(appLinkUrl.ToString());
+						Debug.Log("FACEBOOK invite " + appLinkUrl);
 					}
 					if (callback != null)
 					{

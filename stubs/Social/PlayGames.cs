@@ -1,6 +1,7 @@
 // Stand-in for the Google Play Games plug-in (GooglePlayGames, .BasicApi, .OurUtils): the platform that
 // Social routes to once activated, signing in the player named by SOCIAL_PLAYER, with its access token
-// derived from that name; achievements and scores go to SignInStandIn (see SocialPlatforms.cs).
+// derived from that name; achievements and scores go to SignInStandIn (see SocialPlatforms.cs), and the
+// achievement reports and the leaderboard screen are logged ("SOCIAL ...").
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -57,7 +58,7 @@ namespace GooglePlayGames
 			{
 				double old;
 				SignInStandIn.Achievements.TryGetValue(achievementID, out old);
-				SignInStandIn.Achievements[achievementID] = old + steps;
+				SignInStandIn.Achieve(achievementID, old + steps);
 			}
 			SignInStandIn.Answer(callback, user.signedIn);
 		}
@@ -65,6 +66,7 @@ namespace GooglePlayGames
 		public void ShowLeaderboardUI(string leaderboardId)
 		{
 			SignInStandIn.ShownUI.Add("leaderboard " + leaderboardId);
+			Debug.Log("SOCIAL leaderboard " + leaderboardId + " shown");
 		}
 
 		public string GetUserImageUrl()

@@ -1,6 +1,7 @@
 // Stand-in for Unity's social API: the static class UnityEngine.Social and, in UnityEngine.SocialPlatforms,
 // IUserProfile and a local platform that signs in the player named by SOCIAL_PLAYER (default "player1";
-// SOCIAL_SIGNIN_FAIL=1 makes sign-in fail) and keeps achievements, scores and friends in memory.
+// SOCIAL_SIGNIN_FAIL=1 makes sign-in fail), gives the players listed in SOCIAL_FRIENDS as friends, and
+// keeps achievements, scores and friends in memory.
 // SignInStandIn holds what tests read and set; it is no part of any SDK.
 using System;
 using System.Collections.Generic;
@@ -98,9 +99,22 @@ namespace UnityEngine.SocialPlatforms
 			}
 		}
 
+		// The players listed in SOCIAL_FRIENDS (comma-separated): the local player's friends on every network.
+		internal static string[] SettingFriends
+		{
+			get { return (Environment.GetEnvironmentVariable("SOCIAL_FRIENDS") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries); }
+		}
+
 		internal static bool SignInFails
 		{
 			get { return Environment.GetEnvironmentVariable("SOCIAL_SIGNIN_FAIL") == "1"; }
+		}
+
+		// Keeps an achievement's progress and says so on the log.
+		internal static void Achieve(string achievementID, double progress)
+		{
+			Achievements[achievementID] = progress;
+			Debug.Log("SOCIAL achievement " + achievementID + " " + progress.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		// Answers come on the main loop at the next frame, as the platforms answer later and from their own threads.
@@ -172,6 +186,10 @@ namespace UnityEngine.SocialPlatforms
 				{
 					found.Add(new Friend { id = f.id, userName = f.userName });
 				}
+				foreach (string name in SignInStandIn.SettingFriends)
+				{
+					found.Add(new Friend { id = name, userName = name });
+				}
 				friendList = found.ToArray();
 			}
 			SignInStandIn.Answer(callback, signedIn);
@@ -199,7 +217,7 @@ namespace UnityEngine.SocialPlatforms
 			{
 				double old;
 				SignInStandIn.Achievements.TryGetValue(achievementID, out old);
-				SignInStandIn.Achievements[achievementID] = Math.Max(old, progress);
+				SignInStandIn.Achieve(achievementID, Math.Max(old, progress));
 			}
 			SignInStandIn.Answer(callback, user.signedIn);
 		}
@@ -222,6 +240,7 @@ namespace UnityEngine.SocialPlatforms
 		public void ShowAchievementsUI()
 		{
 			SignInStandIn.ShownUI.Add("achievements");
+			Debug.Log("SOCIAL achievements shown");
 		}
 	}
 }

@@ -191,13 +191,20 @@ namespace UnityEngine
 		}
 
 		// Taps the UI object at a scene path: pointer-down handlers, then its Button or Toggle
-		// (on it or the nearest parent having one).
-		public static bool Tap(string path)
+		// (on it or the nearest parent having one). nth, counted from 1, picks one of the objects
+		// sharing the path's last name.
+		public static bool Tap(string path, int nth = 1)
 		{
 			lock (Sync)
 			{
 				RunStarts();
 				GameObject go = FindPath(path);
+				if (go != null && go.transform.parent != null && nth != 1)
+				{
+					string name = go.name;
+					List<Transform> same = go.transform.parent.children.FindAll(c => c.name == name);
+					go = nth >= 1 && nth <= same.Count ? same[nth - 1].gameObject : null;
+				}
 				if (go == null || !go.activeInHierarchy)
 				{
 					return false;
