@@ -1,7 +1,7 @@
 // Stand-in for Unity's social API: the static class UnityEngine.Social and, in UnityEngine.SocialPlatforms,
 // IUserProfile and a local platform that signs in the player named by SOCIAL_PLAYER (default "player1";
 // SOCIAL_SIGNIN_FAIL=1 makes sign-in fail), gives the players listed in SOCIAL_FRIENDS as friends, and
-// keeps achievements, scores and friends in memory.
+// keeps achievements and friends in memory; achievement and score reports are logged ("SOCIAL ...").
 // SignInStandIn holds what tests read and set; it is no part of any SDK.
 using System;
 using System.Collections.Generic;
@@ -64,8 +64,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		// Achievement id -> progress: the highest percentage reported, or the steps added by IncrementAchievement.
 		public static Dictionary<string, double> Achievements = new Dictionary<string, double>();
-		// Leaderboard id -> scores reported, in order.
-		public static Dictionary<string, List<long>> Scores = new Dictionary<string, List<long>>();
 		// Friends that Social.localUser.LoadFriends returns (Play Games / Game Center).
 		public static List<(string id, string userName)> Friends = new List<(string id, string userName)>();
 		// Friends that FB.API("/me/friends") returns, a page of FacebookPageSize at a time.
@@ -80,7 +78,6 @@ namespace UnityEngine.SocialPlatforms
 		public static void Reset()
 		{
 			Achievements.Clear();
-			Scores.Clear();
 			Friends.Clear();
 			FacebookFriends.Clear();
 			Invites.Clear();
@@ -226,13 +223,7 @@ namespace UnityEngine.SocialPlatforms
 		{
 			if (user.signedIn)
 			{
-				List<long> scores;
-				if (!SignInStandIn.Scores.TryGetValue(board, out scores))
-				{
-					scores = new List<long>();
-					SignInStandIn.Scores[board] = scores;
-				}
-				scores.Add(score);
+				Debug.Log("SOCIAL score " + board + " " + score);
 			}
 			SignInStandIn.Answer(callback, user.signedIn);
 		}
