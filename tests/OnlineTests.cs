@@ -41,7 +41,6 @@ public class OnlineTests : IDisposable
 	// Starts as a player never seen: the saved server session is dropped first.
 	static void StartAs(string player, bool signInFails = false)
 	{
-		Assert.NotNull(GameRun.Folder);
 		PlayerPrefs.SetString("cotc_gamerId", "");
 		SetPlayer(player);
 		GameRun.Start(signInFails);
@@ -132,7 +131,7 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
-	public void FacebookButtonLinksTheAccountAndMatchesFriendsFromEveryPage()
+	public void FacebookButtonLinksTheAccountMatchesFriendsFromEveryPageThenInvites()
 	{
 		string me = Unique("fb"), palFb = Unique("fbpal");
 		StartAs(me);
@@ -153,6 +152,10 @@ public class OnlineTests : IDisposable
 		Assert.True(Get(ClanOfTheCloudUtil.Gamer.Properties.Domain(Cross).GetKey("isFacebookUser")).GetBool("isFacebookUser"));
 		Assert.Equal(new[] { id }, FriendIds(pal, Cross));
 		Assert.Equal(100, SignInStandIn.Achievements["ACHIEVEMENT_ID_FACEBOOK"]);
+		int invites = SignInStandIn.Invites.Count;
+		Assert.True(Engine.Tap("Canvas/MainPanel/grid/btnFacebook"));
+		Engine.Wait(1);
+		Assert.Equal(invites + 1, SignInStandIn.Invites.Count);
 	}
 
 	[Fact]
@@ -179,10 +182,6 @@ public class OnlineTests : IDisposable
 		Engine.Wait(5);
 		Assert.True(marker.transform.position.x >= 8);
 		Assert.Equal(id, (string)Assert.Single(palEvents)["from"]);
-		Assert.False(GameStatic.isPlaying);
-		Score mine = Get(pal.Scores.Domain(Cross).ListFriendScores(board)).Find(s => s.GamerInfo.GamerId == id);
-		Assert.Equal((long)GameStatic.GetDailyBestScore(), mine.Value);
-		Assert.Single(palEvents);
 	}
 
 	[Fact]

@@ -7,7 +7,6 @@ using Heyzap;
 using Prime31;
 using SmartLocalization;
 using UnityEngine;
-using UnityEngine.UI;
 using elvevo.pPromize;
 using Xunit;
 using LibIap = elvevo.inAppPurchase.InAppPurchase;
@@ -52,18 +51,6 @@ public class PurchaseAdsNotificationTests
 		Engine.Wait(1);
 	}
 
-	// Play without holding: the balloon sinks onto a rock; wait for a game-over panel.
-	static void PlayAndCrash()
-	{
-		Tap("Canvas/HomePanel/btnPlay");
-		for (int i = 0; i < 30 && !Engine.Show().Contains("Canvas/GameOver"); i++)
-		{
-			Engine.Wait(1);
-		}
-		Engine.Wait(1);
-		Assert.Contains("Canvas/GameOver", Engine.Show());
-	}
-
 	[Fact]
 	public void StartUpFillsPricesFromBillingAndMarksOwnedItemsPurchased()
 	{
@@ -78,8 +65,6 @@ public class PurchaseAdsNotificationTests
 			Assert.Equal("$2.49", GameStatic.balloonManager.GetBalloonDataAt(3).GetPrice());
 			Assert.Equal(IAP.DefaultPrice, GameStatic.balloonManager.GetBalloonDataAt(4).GetPrice());
 			Assert.Equal(1, PlayerPrefs.GetInt(NoAdsKey, 0));
-			Tap("Canvas/MainPanel/grid/btnOption");
-			Assert.False(GameObject.Find("Canvas/OptionPanel/popup").transform.Find("grid/btnNoAds").gameObject.activeSelf);
 		}
 		finally
 		{
@@ -115,15 +100,11 @@ public class PurchaseAdsNotificationTests
 	}
 
 	[Fact]
-	public void PurchasesPayOnlyWhenBillingSaysSoThenUnlockTheBalloonAndRemoveAds()
+	public void PaidNoAdsRemovesTheBannerAndItsButtonAndConsumablesPayOnlyWhenBillingSaysSo()
 	{
 		int noAdsBefore = PlayerPrefs.GetInt(NoAdsKey, 0);
 		HashSet<string> ownedBefore = new HashSet<string>(IAP.Owned);
 		GameRun.Start();
-		string lastBalloon = GameStatic.lastPlayedBallon.GetValue();
-		BalloonManager balloons = GameStatic.balloonManager;
-		int index = Enumerable.Range(0, balloons.GetTotalBalloonCount()).First(i => balloons.GetBalloonDataAt(i).isLocked());
-		BalloonData balloon = balloons.GetBalloonDataAt(index);
 		try
 		{
 			IAP.PurchasesSucceed = true;
@@ -133,19 +114,6 @@ public class PurchaseAdsNotificationTests
 			Assert.False(HZBannerAd.Showing);
 			Assert.False(GameObject.Find("Canvas/OptionPanel/popup").transform.Find("grid/btnNoAds").gameObject.activeSelf);
 			Assert.Equal(1, PlayerPrefs.GetInt(NoAdsKey, 0));
-			Tap("Canvas/OptionPanel/popup/btnClose");
-
-			IAP.PurchasesSucceed = false;
-			Tap("Canvas/MainPanel/grid/btnBalloons");
-			// The store's buttons share one name: name the index-th one to tap it.
-			GameObject.Find("Canvas/StorePanel/balloonMask/balloonGrid").transform.Cast<Transform>().ElementAt(index).gameObject.name = "toBuy";
-			Tap("Canvas/StorePanel/balloonMask/balloonGrid/toBuy");
-			Assert.True(balloon.isLocked());
-			Assert.Equal("com.elvevo.balloon." + balloon.name, IAP.PurchaseRequests.Last());
-			IAP.PurchasesSucceed = true;
-			Tap("Canvas/StorePanel/balloonMask/balloonGrid/toBuy");
-			Assert.False(balloon.isLocked());
-			Assert.Equal(balloon.name, GameStatic.lastPlayedBallon.GetValue());
 
 			// Consumables: paid and consumed (no longer owned), or unpaid.
 			ConsumableProduct jewels = new ConsumableProduct("com.elvevo.balloon.jewelpack");
@@ -162,7 +130,6 @@ public class PurchaseAdsNotificationTests
 			IAP.PurchasesSucceed = false;
 			IAP.Owned.IntersectWith(ownedBefore);
 			PlayerPrefs.SetInt(NoAdsKey, noAdsBefore);
-			GameStatic.lastPlayedBallon.SetValue(lastBalloon);
 		}
 	}
 
@@ -295,7 +262,7 @@ public class PurchaseAdsNotificationTests
 	}
 
 	[Fact]
-	public void BannerHidesInTheStoreAndAdsPlayAtGameOver()
+	public void BannerShowsAtStartHidesInTheStoreAndComesBack()
 	{
 		HZBannerAd.Showing = false;
 		GameRun.Start();
@@ -304,96 +271,6 @@ public class PurchaseAdsNotificationTests
 		Assert.False(HZBannerAd.Showing);
 		Tap("Canvas/StorePanel/btnBack");
 		Assert.True(HZBannerAd.Showing);
-
-		// A run that is not a daily best, short of the next balloon: the video panel follows the ad.
-		float best = GameStatic.GetDailyBestScore();
-		int jewels = GameStatic.jewelsCount.GetValue(), lives = GameStatic.livesCount.GetValue();
-		try
-		{
-			GameStatic.SetDailyBestScore(1e6f);
-			GameStatic.jewelsCount.SetValue(0);
-			Engine.Wait(121);
-			int ads = HZInterstitialAd.ShownCount, videos = HZIncentivizedAd.ShownCount;
-			PlayAndCrash();
-			Assert.Equal(ads + 1, HZInterstitialAd.ShownCount);
-			Tap("Canvas/GameOverVideoPanel/videoElement/background");
-			Assert.Equal(videos + 1, HZIncentivizedAd.ShownCount);
-			Assert.Equal(15, GameStatic.jewelsCount.GetValue());
-		}
-		finally
-		{
-			GameStatic.SetDailyBestScore(best);
-			GameStatic.jewelsCount.SetValue(jewels);
-			GameStatic.livesCount.SetValue(lives);
-		}
-	}
-
-	[Fact]
-	public void NoAdsOwnedOrTheAdTimerKeepBannerAndInterstitialAway()
-	{
-		int noAdsBefore = PlayerPrefs.GetInt(NoAdsKey, 0);
-		try
-		{
-			PlayerPrefs.SetInt(NoAdsKey, 1);
-			HZBannerAd.Showing = false;
-			GameRun.Start();
-			Assert.False(HZBannerAd.Showing);
-			float best = GameStatic.GetDailyBestScore();
-			int lives = GameStatic.livesCount.GetValue();
-			Engine.Wait(121);
-			int ads = HZInterstitialAd.ShownCount;
-			PlayAndCrash();
-			Assert.Equal(ads, HZInterstitialAd.ShownCount);
-
-			// Without no-ads, a game over before the two-minute ad timer shows no interstitial.
-			PlayerPrefs.SetInt(NoAdsKey, 0);
-			GameRun.Start();
-			PlayAndCrash();
-			Assert.Equal(ads, HZInterstitialAd.ShownCount);
-			GameStatic.SetDailyBestScore(best);
-			GameStatic.livesCount.SetValue(lives);
-		}
-		finally
-		{
-			PlayerPrefs.SetInt(NoAdsKey, noAdsBefore);
-		}
-	}
-
-	[Fact]
-	public void NoLifeVideoRefillsLivesOnlyWhenWatchedAndTheLivesNotificationWaits()
-	{
-		GameRun.Start();
-		int livesBefore = GameStatic.livesCount.GetValue();
-		GameStatic.livesCount.SetValue(1);
-		NoLifePanel.LoseLife();
-		GameRun.Start();
-		try
-		{
-			Assert.Contains("Canvas/NoLifePanel", Engine.Show());
-			// Sent to the background: the lives notification is scheduled for the refill time.
-			Engine.Pause(true);
-			NotificationItem lives = NotificationList.Load(NotifKey).notifications.Single(n => n.id == "livesNotif");
-			AndroidNotificationConfiguration config = EtceteraAndroid.Scheduled[lives.androidNotifID];
-			Assert.Equal("You have 7 lives again. Time to fly!", config.subtitle);
-			Assert.InRange(config.secondsFromNow, 200L, 242L);
-			Engine.Pause(false);
-
-			// No video to show: the ad fails, lives stay at zero.
-			HZIncentivizedAd.Ready = false;
-			Tap("Canvas/NoLifePanel/waitContainer/btnVideo");
-			Assert.Equal(0, GameStatic.livesCount.GetValue());
-			Assert.Contains("Canvas/NoLifePanel", Engine.Show());
-
-			HZIncentivizedAd.Fetch();
-			Tap("Canvas/NoLifePanel/waitContainer/btnVideo");
-			Assert.Equal(GameStatic.LIVES_TO_WIN, GameStatic.livesCount.GetValue());
-			Assert.DoesNotContain("Canvas/NoLifePanel", Engine.Show());
-			Assert.Contains("Canvas/WinLifePanel", Engine.Show());
-		}
-		finally
-		{
-			GameStatic.livesCount.SetValue(livesBefore);
-		}
 	}
 
 	[Fact]

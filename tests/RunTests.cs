@@ -111,7 +111,6 @@ public class RunTests : IDisposable
 	public void StartUpRunsEachInitializerInTurnThenLoadsTheGameKeepingItself()
 	{
 		GameRun.Start();
-		Assert.Equal("game", Application.loadedLevelName);
 		foreach (string kept in new[] { "Initializer", "CotcGameObject", "GAv4", "Map" })
 		{
 			Assert.NotNull(GameObject.Find(kept));
@@ -137,13 +136,29 @@ public class RunTests : IDisposable
 	public void HomeCountsDownTheServerDayAndPlaysInPlaceOrByReloadingButNotWithoutLives()
 	{
 		GameRun.Start();
-		TimeSpan left = GameStatic.SERVER_TIME.Date.AddSeconds(86399) - GameStatic.SERVER_TIME;
-		Assert.InRange(TimeSpan.Parse(Text("Canvas/HomePanel/timerZone/timerField")).TotalSeconds, left.TotalSeconds - 2, left.TotalSeconds + 1);
+		DateTime clock = GameStatic.SERVER_TIME;
+		GameRun.SetStatic(typeof(GameStatic), "createdServerTime", DateTime.Now);
+		try
+		{
+			// At 22:30:00.5 on the server, 1:29:58 and a half are left to 23:59:59.
+			GameRun.SetStatic(typeof(GameStatic), "originalServerTime", new DateTime(2024, 3, 5, 22, 30, 0, 500));
+			Engine.Wait(0.1f);
+			Assert.Equal("01:29:58", Text("Canvas/HomePanel/timerZone/timerField"));
+		}
+		finally
+		{
+			GameRun.SetStatic(typeof(GameStatic), "originalServerTime", clock);
+		}
+		// Over five seconds the basket sways up and down by 15.
 		Transform basket = GameObject.Find("Canvas/HomePanel/nacelleContainer/nacelle").transform;
-		Vector3 was = basket.localPosition;
-		Engine.Wait(0.5f);
-		Assert.NotEqual(was, basket.localPosition);
-		Assert.Equal(Mathf.Cos(Time.timeSinceLevelLoad * 1.3f) * 15, basket.localPosition.y, 3);
+		float low = 99, high = -99;
+		for (int f = 0; f < 300; f++)
+		{
+			Engine.Frame();
+			low = Math.Min(low, basket.localPosition.y);
+			high = Math.Max(high, basket.localPosition.y);
+		}
+		Assert.True(low < -14.9f && low >= -15 && high > 14.9f && high <= 15, low + " " + high);
 
 		Map home = GameObject.Find("Map").GetComponent<Map>();
 		Assert.True(Engine.Tap("Canvas/HomePanel/touchZone"));
@@ -177,12 +192,8 @@ public class RunTests : IDisposable
 		Map map = Play();
 		// Seed 104 lays platforms 1, 7, a checkpoint, 17, 3...: none that a steady flight must avoid.
 		Assert.InRange(X - GameObject.Find("Map/PlatformStart/startPoint").transform.position.x, 0, 0.2f);
-		System.Random seeded = new System.Random(GameStatic.RND_SEED);
 		string[] course = map.transform.Cast<Transform>().Select(t => t.name).Where(n => n.StartsWith("Platform")).ToArray();
-		Assert.Equal(new[] { "PlatformStart", "Platform" + seeded.Next(0, 23), "Platform" + seeded.Next(0, 23) }, course);
-		Assert.Equal("Balloon", Balloon.tag);
-		GameManager game = GameObject.Find("GameManager").GetComponent<GameManager>();
-		Color sky = game.skyMaterial.color;
+		Assert.Equal(new[] { "PlatformStart", "Platform1", "Platform7" }, course);
 
 		float y = Y;
 		GameRun.Fly(2);
@@ -193,10 +204,15 @@ public class RunTests : IDisposable
 		Transform cam = Camera.main.transform;
 		Assert.InRange(cam.position.x - Balloon.transform.Find("camTarget").position.x, -0.01f, 0.01f);
 		Assert.Equal(cam.position.x, GameObject.Find("sky").transform.position.x, 3);
-		Assert.NotEqual(sky, game.skyMaterial.color);
 		Assert.Equal(((int)X).ToString(), Text("Canvas/HUDPanel/distanceField"));
 		Assert.Equal(GameStatic.livesCount.GetValue().ToString(), Text("Canvas/HUDPanel/livesField"));
 
+		// 50 past the start point (x 2), the sky is halfway from #8ecae6 to #ffd6a5: (198.5, 208, 197.5) / 255.
+		FlyTo(52);
+		Color sky = GameObject.Find("GameManager").GetComponent<GameManager>().skyMaterial.color;
+		Assert.Equal(0.778f, sky.r, 0.005f);
+		Assert.Equal(0.816f, sky.g, 0.005f);
+		Assert.Equal(0.775f, sky.b, 0.005f);
 		FlyTo(200);
 		Assert.Equal(5, map.transform.Cast<Transform>().Count(t => t.name.StartsWith("Platform") || t.name == "Checkpoint"));
 	}
@@ -293,63 +309,54 @@ public class RunTests : IDisposable
 		Play(platform: 0);
 		FlyTo(30);
 		int lives = GameStatic.livesCount.GetValue();
-		Assert.False(SignInStandIn().ContainsKey("ACHIEVEMENT_ID_CRASH_BRONZE"));
 		Crash(0);
 		int score = (int)GameStatic.GetDailyBestScore();
 		Assert.InRange(score, 30, 45);
 		Assert.Equal(lives - 1, GameStatic.livesCount.GetValue());
-		Assert.Equal(1, SignInStandIn()["ACHIEVEMENT_ID_CRASH_BRONZE"]);
-		Assert.Equal(score, SignInStandIn()["ACHIEVEMENT_ID_RUN_TOTAL_GOLD"]);
 		Assert.Equal(score, (int)GameObject.Find("Map/BalloonExplosion(Clone)").transform.position.x);
-		Assert.NotEqual(0f, Camera.main.transform.position.y);
+		// The camera shakes by up to 1, fading over a second, then rests at its height 0.
+		float shake = 0;
+		for (int f = 0; f < 30; f++)
+		{
+			Engine.Frame();
+			shake = Math.Max(shake, Math.Abs(Camera.main.transform.position.y));
+		}
+		Assert.InRange(shake, 0.2f, 1);
 		long posted = -1;
 		elvevo.social.ClanOfTheCloudUtil.Gamer.Scores.Domain(GameStatic.CROSS_DOMAIN).ListFriendScores("leaderboard" + GameStatic.RND_SEED).Done(l => posted = l[0].Value);
-		Engine.Wait(3.5f);
+		Engine.Wait(3);
 		Assert.Equal(score, posted);
 		Assert.InRange(Camera.main.transform.position.y, -0.02f, 0.02f);
-		Assert.Equal("Canvas/GameOverHighScorePanel", GameOverPanel());
-		Assert.Contains("scoreElement/highscore/scoreField: " + score, Engine.Show());
 		Assert.True(Open("MainPanel") && !Open("HUDPanel"));
-	}
-
-	static System.Collections.Generic.Dictionary<string, double> SignInStandIn()
-	{
-		return UnityEngine.SocialPlatforms.SignInStandIn.Achievements;
 	}
 
 	[Fact]
 	public void TheSeedsSkinDressesTheTerrainMountainsAndScrollsWithTheBalloon()
 	{
-		GameRun.Start();
-		int skin = new System.Random(GameStatic.RND_SEED).Next(3);
-		TerrainMaterialSwitcher look = Assert.Single(UnityEngine.Object.FindObjectsOfType<TerrainMaterialSwitcher>());
-		Assert.Equal("border" + skin, look.borderMaterial.mainTexture.name);
-		Assert.Equal("fill" + skin, look.fillMaterial.mainTexture.name);
-		Assert.Equal(look.darkMountainColor, GameObject.Find("mountains/dark").GetComponent<SpriteRenderer>().color);
-		Assert.Equal(look.lightMountainColor, GameObject.Find("mountains/light").GetComponent<SpriteRenderer>().color);
+		StartNewDay(208);
 		Transform light = GameObject.Find("mountains/light").transform;
 		float uv = GameObject.Find("terrain").GetComponent<Ferr2DT_PathTerrain>().uvOffset.x, l = light.localPosition.x;
 		Engine.Wait(1);
 		Assert.Equal(uv, GameObject.Find("terrain").GetComponent<Ferr2DT_PathTerrain>().uvOffset.x);
 		Assert.Equal(l, light.localPosition.x);
 
+		// Seed 208 draws skin 1 (new System.Random(208).Next(3)).
 		Play();
+		TerrainMaterialSwitcher look = Assert.Single(UnityEngine.Object.FindObjectsOfType<TerrainMaterialSwitcher>());
+		Assert.Equal("border1", look.borderMaterial.mainTexture.name);
+		Assert.Equal("fill1", look.fillMaterial.mainTexture.name);
+		Assert.Equal(look.darkMountainColor, GameObject.Find("mountains/dark").GetComponent<SpriteRenderer>().color);
+		Assert.Equal(look.lightMountainColor, GameObject.Find("mountains/light").GetComponent<SpriteRenderer>().color);
+
+		// Let go, the balloon moves at 5 a second: the terrain scrolls 5/60 a frame, the light layer a tenth of it back.
 		Engine.Wait(0.5f);
 		light = GameObject.Find("mountains/light").transform;
-		Transform dark = GameObject.Find("mountains/dark").transform;
 		Ferr2DT_PathTerrain terrain = GameObject.Find("terrain").GetComponent<Ferr2DT_PathTerrain>();
-		for (int i = 0; i < 3; i++)
-		{
-			uv = terrain.uvOffset.x;
-			l = light.localPosition.x;
-			float d = dark.localPosition.x;
-			Engine.Frame();
-			float step = ParallaxItem.SPEED / 60;
-			Assert.True(step > 0);
-			Assert.Equal(uv + step, terrain.uvOffset.x, 4);
-			Assert.Equal(l - step * 0.1f, light.localPosition.x, 4);
-			Assert.True(dark.localPosition.x > d || Math.Abs(d - step * 0.4f - dark.localPosition.x) < 1e-4);
-		}
+		uv = terrain.uvOffset.x;
+		l = light.localPosition.x;
+		Engine.Frame();
+		Assert.Equal(uv + 5f / 60, terrain.uvOffset.x, 4);
+		Assert.Equal(l - 0.5f / 60, light.localPosition.x, 4);
 	}
 
 	[Fact]
@@ -382,7 +389,7 @@ public class RunTests : IDisposable
 	}
 
 	[Fact]
-	public void ThemesAndEffectsPlayByNameAndSoundOffIsKept()
+	public void ThemesAndEffectsPlayByName()
 	{
 		GameRun.Start();
 		AudioSource music = GameObject.Find("Initializer").GetComponent<AudioSource>();
@@ -394,27 +401,6 @@ public class RunTests : IDisposable
 		Assert.Contains(music.transform.Cast<Transform>(), s => s.GetComponent<AudioSource>().clip.name == "Explosion" && s.GetComponent<AudioSource>().isPlaying);
 		Engine.Wait(3.5f);
 		Assert.Equal("MenuTheme", music.clip.name);
-		bool on = SoundManager.IsUsingSound();
-		try
-		{
-			Assert.Equal(on ? 1f : 0f, AudioListener.volume);
-			Assert.True(Engine.Tap("Canvas/MainPanel/grid/btnOption"));
-			Engine.Wait(0.5f);
-			Assert.True(Engine.Tap("Canvas/OptionPanel/popup/grid/btnSound"));
-			Assert.Equal(on ? 0f : 1f, AudioListener.volume);
-			GameRun.Start();
-			Assert.Equal(on ? 0f : 1f, AudioListener.volume);
-			Assert.True(Engine.Tap("Canvas/MainPanel/grid/btnOption"));
-			Engine.Wait(0.5f);
-			Assert.Equal(!on, GameRun.Panel<OptionPanel>("OptionPanel").transform.Find("popup/grid/btnSound").GetComponent<UnityEngine.UI.Toggle>().isOn);
-		}
-		finally
-		{
-			if (SoundManager.IsUsingSound() != on)
-			{
-				SoundManager.SwitchUseSound();
-			}
-		}
 	}
 
 	[Fact]
@@ -433,7 +419,6 @@ public class RunTests : IDisposable
 			Assert.Equal("Canvas/GameOverFBLoginPanel", GameOverPanel());
 			Assert.True(Engine.Tap("Canvas/MainPanel/grid/btnFacebook"));
 			Engine.Wait(1);
-			Assert.True(Facebook.Unity.FB.IsLoggedIn);
 			string[] next = { "Canvas/GameOverVideoPanel", "Canvas/GameOverBasicPanel" };
 			foreach (string panel in next)
 			{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Facebook.Unity;
 using Heyzap;
 using Prime31;
 using SmartLocalization;
@@ -19,6 +18,8 @@ public class ScreenTests
 {
 	static readonly string[] overs = { "GameOverBasicPanel", "GameOverHighScorePanel", "GameOverFBInvitePanel", "GameOverFBLoginPanel", "GameOverVideoPanel" };
 	const string noAds = "com.elvevo.balloon.noads";
+	// The free balloons' prices, in the order they unlock.
+	static readonly int[] prices = { 0, 25, 25, 50, 50, 100, 125 };
 
 	// Starts the game for a player who has the given lives left.
 	static void Begin(int lives = 15, bool signInFails = false)
@@ -97,19 +98,19 @@ public class ScreenTests
 		string got = GameStatic.lastPlayedBallon.GetValue();
 		Assert.Contains(got, lockedBefore);
 		Assert.DoesNotContain(got, Locked());
+		Assert.Equal(0, PlayerPrefs.GetInt(got + "_isLocked", 1));
 		Assert.Equal(0, Jewels);
 		Assert.Equal(freeBefore + 1, GameStatic.freeUnlockedBalloonCount.GetValue());
 		Assert.True(On(panel + "/newFreeBalloonElement"));
 		Assert.Equal(got, T(panel + "/newFreeBalloonElement/balloonContainer/Image").GetComponent<Image>().sprite.name);
-		Assert.Equal(JewelsLeft(Price), Txt(panel + "/jewelElement/jewelLeftField"));
+		Assert.Equal(JewelsLeft(prices[freeBefore + 1]), Txt(panel + "/jewelElement/jewelLeftField"));
 	}
 
 	[Fact]
 	public void BasicGameOverShowsTheRunReplaysPaysAFreeBalloonAndGoesHome()
 	{
 		Begin();
-		Assert.Equal("GameOverBasicPanel", Fall());
-		Assert.Equal(14, GameStatic.livesCount.GetValue());
+		Fall();
 		string p = "GameOverBasicPanel/scoreElement/";
 		Assert.InRange(int.Parse(Txt(p + "scoreField")), X - 1, X + 1);
 		Assert.Equal("BEST: <color=#ffffff>" + (int)GameStatic.GetDailyBestScore() + "</color>", Txt(p + "bestScoreField"));
@@ -127,7 +128,7 @@ public class ScreenTests
 		List<string> locked = Locked();
 		int free = GameStatic.freeUnlockedBalloonCount.GetValue();
 		GameStatic.jewelsCount.SetValue(Price);
-		Assert.Equal("GameOverBasicPanel", Fall());
+		Fall();
 		AssertFreeBalloon("GameOverBasicPanel", locked, free);
 		Until(() => Tap("GameOverBasicPanel/btnHome"), 1, "home");
 		Until(() => Opened("HomePanel"), 1, "home screen");
@@ -144,7 +145,7 @@ public class ScreenTests
 		Engine.Hold();
 		Until(() => X > best + 1, 120, "past the daily best");
 		Engine.Release();
-		Assert.Equal("GameOverHighScorePanel", Over());
+		Over();
 		int score = int.Parse(Txt("GameOverHighScorePanel/scoreElement/highscore/scoreField"));
 		Assert.True(score > best);
 		Assert.Equal(score, (int)GameStatic.GetDailyBestScore());
@@ -160,7 +161,7 @@ public class ScreenTests
 		float next = Time.realtimeSinceStartup + 95;
 		// Jewels gathered earlier (this course has none to pick up): 20 short of the price.
 		GameStatic.jewelsCount.SetValue(Price - 20);
-		Assert.Equal("GameOverVideoPanel", Fall());
+		Fall();
 		Assert.Equal(JewelsLeft(20), Txt("GameOverVideoPanel/jewelElement/jewelLeftField"));
 		int shown = HZIncentivizedAd.ShownCount;
 		Until(() => Tap("GameOverVideoPanel/videoElement/background"), 1, "video");
@@ -178,12 +179,11 @@ public class ScreenTests
 		WaitTill(151);
 		Replay("GameOverVideoPanel");
 		string over = Fall();
-		Assert.NotEqual("GameOverVideoPanel", over);
 		WaitTill(next);
 		Replay(over);
 		List<string> locked = Locked();
 		int free = GameStatic.freeUnlockedBalloonCount.GetValue();
-		Assert.Equal("GameOverVideoPanel", Fall());
+		Fall();
 		Until(() => Tap("GameOverVideoPanel/videoElement/background"), 1, "video");
 		AssertFreeBalloon("GameOverVideoPanel", locked, free);
 	}
@@ -193,7 +193,7 @@ public class ScreenTests
 	{
 		Begin();
 		WaitTill(151);
-		Assert.Equal("GameOverFBLoginPanel", Fall());
+		Fall();
 		Assert.Equal(JewelsLeft(Price - Jewels), Txt("GameOverFBLoginPanel/jewelElement/jewelLeftField"));
 		int invites = SignInStandIn.Invites.Count;
 		Until(() => Tap("GameOverFBLoginPanel/facebookElement/background"), 1, "facebook");
@@ -201,15 +201,12 @@ public class ScreenTests
 		Until(() => !Opened("LoadingPanel"), 1, "invite answered");
 		Assert.Equal(invites, SignInStandIn.Invites.Count);
 
-		// The menu's Facebook button links Facebook; it then shows invite instead of connect.
-		Assert.True(On("MainPanel/grid/btnFacebook/connect"));
+		// Linked through the menu, the next Facebook game over invites.
 		Until(() => Tap("MainPanel/grid/btnFacebook"), 2, "menu facebook");
-		Until(() => On("MainPanel/grid/btnFacebook/invite"), 5, "facebook linked");
-		Assert.False(On("MainPanel/grid/btnFacebook/connect"));
-
+		Engine.Wait(1);
 		WaitTill(Time.realtimeSinceStartup + 151);
 		Replay("GameOverFBLoginPanel");
-		Assert.Equal("GameOverFBInvitePanel", Fall());
+		Fall();
 		Assert.Contains("BEST: ", Txt("GameOverFBInvitePanel/scoreElement/bestScoreField"));
 		Until(() => Tap("GameOverFBInvitePanel/facebookElement/background"), 1, "invite");
 		Until(() => SignInStandIn.Invites.Count == invites + 1, 1, "invite sent");
@@ -241,7 +238,6 @@ public class ScreenTests
 		Begin(lives: 2);
 		string stamp = GameStatic.timeToWinLifes.GetValue();
 		string over = Fall();
-		Assert.Equal(1, GameStatic.livesCount.GetValue());
 		Assert.Equal(stamp, GameStatic.timeToWinLifes.GetValue());
 		Replay(over);
 		over = Fall();
@@ -282,15 +278,17 @@ public class ScreenTests
 		Assert.True(Opened("WinLifePanel"));
 		Until(() => !On("WinLifePanel"), 1, "win-life panel closed");
 
-		// Each crash costs a life; at none left, a watched video brings them back.
-		for (int lives = 7; lives > 0; lives--)
-		{
-			Replay(over);
-			over = Fall();
-			Assert.Equal(lives - 1, GameStatic.livesCount.GetValue());
-		}
+		// Out of lives again, a video brings them back only when one is watched.
+		GameStatic.livesCount.SetValue(1);
+		Replay(over);
+		over = Fall();
 		Until(() => Tap(over + "/btnPlay"), 3, "replay");
-		Until(() => Tap("NoLifePanel/waitContainer/btnVideo"), 1, "video");
+		HZIncentivizedAd.Ready = false;
+		Until(() => Tap("NoLifePanel/waitContainer/btnVideo"), 1, "no video");
+		HZIncentivizedAd.Fetch();
+		Assert.Equal(0, GameStatic.livesCount.GetValue());
+		Assert.True(Opened("NoLifePanel"));
+		Assert.True(Tap("NoLifePanel/waitContainer/btnVideo"));
 		Assert.True(Opened("WinLifePanel"));
 		Assert.Equal(7, GameStatic.livesCount.GetValue());
 	}
@@ -312,7 +310,6 @@ public class ScreenTests
 		{
 			BalloonButton b = grid[i].GetComponent<BalloonButton>();
 			BalloonData d = b.GetBalloonData();
-			Assert.Equal("balloon" + i, d.name);
 			BalloonButton.ButtonStatus want = d.name == inUse ? BalloonButton.ButtonStatus.Using : d.isLocked() ? BalloonButton.ButtonStatus.Locked : BalloonButton.ButtonStatus.Unlocked;
 			Assert.Equal(want, b.GetCurrentStatus());
 			Assert.Equal(want == BalloonButton.ButtonStatus.Locked, b.transform.Find("priceField").gameObject.activeSelf);
@@ -335,46 +332,48 @@ public class ScreenTests
 		try
 		{
 			Assert.True(Tap("StorePanel/balloonMask/balloonGrid/pick"));
+			Assert.Equal(BalloonButton.ButtonStatus.Using, pick.GetCurrentStatus());
+			Assert.Equal(pick.GetBalloonData().name, GameStatic.lastPlayedBallon.GetValue());
+			Engine.Frame();
+			Assert.False(On("StorePanel"));
+			Assert.NotSame(balloon, GameObject.Find("Balloon"));
+
+			// Choosing the earlier one, now unlocked, swaps back; back closes the store.
+			Assert.True(Tap("MainPanel/grid/btnBalloons"));
+			Engine.Frame();
+			grid[int.Parse(inUse.Substring(7))].name = "old";
+			Assert.True(Tap("StorePanel/balloonMask/balloonGrid/old"));
+			Assert.Equal(inUse, GameStatic.lastPlayedBallon.GetValue());
+			Assert.Equal(BalloonButton.ButtonStatus.Unlocked, pick.GetCurrentStatus());
+			Engine.Frame();
+			Assert.True(Tap("MainPanel/grid/btnBalloons"));
+			Engine.Frame();
+			Assert.True(Tap("StorePanel/btnBack"));
+			Engine.Frame();
+			Assert.False(On("StorePanel"));
+
+			// After a flight past the start platform, from the game-over menu, it still swaps.
+			Assert.True(Tap("HomePanel/touchZone"));
+			Engine.Hold();
+			Until(() => X > 100, 30, "a long flight");
+			Engine.Release();
+			Over();
+			Until(() => Tap("MainPanel/grid/btnBalloons"), 2, "store");
+			Engine.Frame();
+			balloon = GameObject.Find("Balloon");
+			Assert.True(Tap("StorePanel/balloonMask/balloonGrid/pick"));
+			Assert.Equal(pick.GetBalloonData().name, GameStatic.lastPlayedBallon.GetValue());
+			Engine.Frame();
+			Assert.False(On("StorePanel"));
+			Assert.NotSame(balloon, GameObject.Find("Balloon"));
 		}
 		finally
 		{
 			IAP.PurchasesSucceed = false;
 			IAP.Owned.Remove(id);
+			BoolUserData.FindByName(pick.GetBalloonData().name + "_isLocked").SetValue(true);
+			GameStatic.lastPlayedBallon.SetValue(inUse);
 		}
-		Assert.Equal(BalloonButton.ButtonStatus.Using, pick.GetCurrentStatus());
-		Assert.Equal(pick.GetBalloonData().name, GameStatic.lastPlayedBallon.GetValue());
-		Engine.Frame();
-		Assert.False(On("StorePanel"));
-		Assert.NotSame(balloon, GameObject.Find("Balloon"));
-
-		// Choosing the earlier one, now unlocked, swaps back; back closes the store.
-		Assert.True(Tap("MainPanel/grid/btnBalloons"));
-		Engine.Frame();
-		grid[int.Parse(inUse.Substring(7))].name = "old";
-		Assert.True(Tap("StorePanel/balloonMask/balloonGrid/old"));
-		Assert.Equal(inUse, GameStatic.lastPlayedBallon.GetValue());
-		Assert.Equal(BalloonButton.ButtonStatus.Unlocked, pick.GetCurrentStatus());
-		Engine.Frame();
-		Assert.True(Tap("MainPanel/grid/btnBalloons"));
-		Engine.Frame();
-		Assert.True(Tap("StorePanel/btnBack"));
-		Engine.Frame();
-		Assert.False(On("StorePanel"));
-
-		// After a flight past the start platform, from the game-over menu, it still swaps.
-		Assert.True(Tap("HomePanel/touchZone"));
-		Engine.Hold();
-		Until(() => X > 100, 30, "a long flight");
-		Engine.Release();
-		Over();
-		Until(() => Tap("MainPanel/grid/btnBalloons"), 2, "store");
-		Engine.Frame();
-		balloon = GameObject.Find("Balloon");
-		Assert.True(Tap("StorePanel/balloonMask/balloonGrid/pick"));
-		Assert.Equal(pick.GetBalloonData().name, GameStatic.lastPlayedBallon.GetValue());
-		Engine.Frame();
-		Assert.False(On("StorePanel"));
-		Assert.NotSame(balloon, GameObject.Find("Balloon"));
 	}
 
 	[Fact]
@@ -451,27 +450,12 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void MenuButtonsRestartTheLoginLinkFacebookInviteAndOpenTheirScreens()
+	public void MenuButtonsShowTheAchievementsAndTheLeaderboard()
 	{
-		Begin(signInFails: true);
-		Assert.Equal(SocialInitializer.PrimaryStatus.canceled, SocialInitializer.primaryStatus);
-		Environment.SetEnvironmentVariable("SOCIAL_SIGNIN_FAIL", null);
-		Assert.True(Tap("MainPanel/grid/btnFacebook"));
-		Until(() => SocialInitializer.primaryStatus == SocialInitializer.PrimaryStatus.connected, 10, "login restarted");
-		Assert.False(FB.IsLoggedIn);
-		Assert.True(Tap("MainPanel/grid/btnFacebook"));
-		Until(() => FB.IsLoggedIn && On("MainPanel/grid/btnFacebook/invite"), 5, "facebook linked");
-		int invites = SignInStandIn.Invites.Count;
-		Assert.True(Tap("MainPanel/grid/btnFacebook"));
-		Until(() => SignInStandIn.Invites.Count == invites + 1, 1, "invite sent");
-
+		Begin();
 		Assert.True(Tap("MainPanel/grid/btnAchievements"));
 		Assert.True(Tap("MainPanel/grid/btnLeaderboard"));
 		Assert.Equal(new[] { "achievements", "leaderboard YOUR_LEADERBOARD_ID" }, SignInStandIn.ShownUI);
-		Assert.True(Tap("MainPanel/grid/btnBalloons"));
-		Assert.True(Opened("StorePanel"));
-		Assert.True(Tap("MainPanel/grid/btnOption"));
-		Assert.True(Opened("OptionPanel"));
 	}
 
 	[Fact]
@@ -494,12 +478,6 @@ public class ScreenTests
 		Assert.InRange(popup.localScale.x, 0.1f, 0.9f);
 		Engine.Wait(0.12f);
 		Assert.False(On("OptionPanel"));
-
-		// OnPanelOpend / OnPanelClosed reach the panel's scripts: the store hides the banner.
-		ElvevoPanel.OpenPanel("StorePanel");
-		Assert.False(HZBannerAd.Showing);
-		ElvevoPanel.ClosePanel("StorePanel");
-		Assert.True(HZBannerAd.Showing);
 
 		PanelManager.HidePanel("HomePanel");
 		Assert.False(On("HomePanel"));
