@@ -1,6 +1,6 @@
 // Stand-in for the Google Play Games plug-in (GooglePlayGames, .BasicApi, .OurUtils): the platform that
 // Social routes to once activated, signing in the player named by SOCIAL_PLAYER, with its access token
-// derived from that name; achievements and scores go to SignInStandIn (see SocialPlatforms.cs), and the
+// derived from that name; achievements go to SignInStandIn (see SocialPlatforms.cs), and the
 // achievement reports and the leaderboard screen are logged ("SOCIAL ...").
 using System;
 using UnityEngine;
