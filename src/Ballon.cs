@@ -72,13 +72,12 @@ public class Ballon : MonoBehaviour {
 		Vector3 playerPos = transform.position;
 
 		if (isButtonDown) {
-			// The literal rates 0.018 and 0.3 are used here, not smoothUp and smoothDown.
-			currentVector = Vector3.Lerp(currentVector, upVector, 0.018f);
+			currentVector = Vector3.Lerp(currentVector, upVector, smoothUp);
 			// Acceleration builds only while held; releasing resets it to 1.
 			currentAcceleration = Mathf.Lerp(currentAcceleration, maxAcceleration, accelerationSpeed);
 		}
 		else {
-			currentVector = Vector3.Lerp(currentVector, downVector, 0.3f);
+			currentVector = Vector3.Lerp(currentVector, downVector, smoothDown);
 			currentAcceleration = 1f;
 		}
 		

@@ -155,7 +155,10 @@ public class ElvevoPanel : MonoBehaviour {
 	IEnumerator DeactivatePanel(float delay) {
 		yield return new WaitForSeconds(delay);
 
-		this.gameObject.SetActive(false);
+		// A panel opened again meanwhile stays shown.
+		if (this.currentStatus == Status.Closed) {
+			this.gameObject.SetActive(false);
+		}
 	}
 
 

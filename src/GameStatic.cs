@@ -334,7 +334,7 @@ public class BalloonManager {
 	public int GetNextFreeBalloonPrice()
 	{
 		var unlockedCount = GameStatic.freeUnlockedBalloonCount.GetValue();
-		// Throws once the free unlock count reaches the price list length.
-		return this.priceList[unlockedCount];
+		// Once every balloon is unlocked for free the count is past the list, and the last price stays.
+		return this.priceList[Mathf.Min(unlockedCount, this.priceList.Count - 1)];
 	}
 }

@@ -102,6 +102,8 @@ public class NoLifePanel : UIBase {
 			ElvevoPanel.OpenPanel("WinLifePanel");
 
 			GameStatic.livesCount.SetValue(GameStatic.LIVES_TO_WIN);
+			NotificationInitializer.CancelNotification("livesNotif");
+			isWatchingVideo = false;
 		}
 		else {
 			isWatchingVideo = false;

@@ -99,10 +99,10 @@ public class StorePanel : UIBase {
 		}
 		else {
 			SoundManager.PlayClick();
-			button.SetAsUsing();
 			// Assumes one balloon was marked as in use when the list was built; otherwise this
 			// reference is null.
 			selectedBalloonButton.SetAsUnlocked();
+			button.SetAsUsing();
 			selectedBalloonButton = button;
 			GameStatic.lastPlayedBallon.SetValue(data.name);
 

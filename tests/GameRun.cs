@@ -4,6 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using elvevo.social;
+using SmartLocalization;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -87,5 +88,23 @@ static class GameRun
 	public static T Panel<T>(string name)
 	{
 		return ElvevoPanel.GetPanel<T>(name);
+	}
+
+	/// <summary>
+	/// Runs the action with a second language ("zz") shipped beside English; English is loaded again after.
+	/// </summary>
+	public static void InTwoLanguages(Action action)
+	{
+		string file = Path.Combine(AppContext.BaseDirectory, "Lang", "zz.txt");
+		File.WriteAllText(file, "dailyNotifTitle=Un nouveau parcours\nnewPlayerNotification={friend} joue\nexceededNotification={friend} passe\n");
+		try
+		{
+			action();
+		}
+		finally
+		{
+			File.Delete(file);
+			LanguageManager.Instance.ChangeLanguage("en");
+		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Heyzap;
 using Prime31;
@@ -130,6 +129,28 @@ public class ScreenTests
 		GameStatic.jewelsCount.SetValue(Price);
 		Fall();
 		AssertFreeBalloon("GameOverBasicPanel", locked, free);
+
+		// Paying the last locked balloon puts the free count past the price list; the panel still fills in.
+		locked = Locked();
+		string inUse = GameStatic.lastPlayedBallon.GetValue();
+		free = GameStatic.freeUnlockedBalloonCount.GetValue();
+		try
+		{
+			locked.Skip(1).ToList().ForEach(n => BoolUserData.FindByName(n + "_isLocked").SetValue(false));
+			GameStatic.freeUnlockedBalloonCount.SetValue(23);
+			GameStatic.jewelsCount.SetValue(700);
+			Replay("GameOverBasicPanel");
+			Fall();
+			Assert.Equal(locked[0], GameStatic.lastPlayedBallon.GetValue());
+			Assert.Equal(JewelsLeft(700), Txt("GameOverBasicPanel/jewelElement/jewelLeftField"));
+		}
+		finally
+		{
+			locked.ForEach(n => BoolUserData.FindByName(n + "_isLocked").SetValue(true));
+			GameStatic.freeUnlockedBalloonCount.SetValue(free);
+			GameStatic.lastPlayedBallon.SetValue(inUse);
+		}
+
 		Until(() => Tap("GameOverBasicPanel/btnHome"), 1, "home");
 		Until(() => Opened("HomePanel"), 1, "home screen");
 		Assert.False(GameStatic.isPlaying);
@@ -479,6 +500,15 @@ public class ScreenTests
 		Engine.Wait(0.12f);
 		Assert.False(On("OptionPanel"));
 
+		// Opened again while its outro still runs, it stays open.
+		Assert.True(Tap("MainPanel/grid/btnOption"));
+		Engine.Wait(0.3f);
+		Assert.True(Tap("OptionPanel/popup/btnClose"));
+		Engine.Wait(0.1f);
+		Assert.True(Tap("MainPanel/grid/btnOption"));
+		Engine.Wait(0.3f);
+		Assert.True(Opened("OptionPanel"));
+
 		PanelManager.HidePanel("HomePanel");
 		Assert.False(On("HomePanel"));
 		PanelManager.ShowPanel("HomePanel");
@@ -526,18 +556,11 @@ public class ScreenTests
 	{
 		Begin();
 		Assert.Contains("timerZone/title: A new course is waiting", Engine.Show());
-		string file = Path.Combine(AppContext.BaseDirectory, "Lang", "zz.txt");
-		File.WriteAllText(file, "dailyNotifTitle=Un nouveau parcours\n");
-		try
+		GameRun.InTwoLanguages(() =>
 		{
 			LanguageManager.Instance.ChangeLanguage("zz");
 			Assert.Equal("Un nouveau parcours", Txt("HomePanel/timerZone/title"));
-		}
-		finally
-		{
-			File.Delete(file);
-			LanguageManager.Instance.ChangeLanguage("en");
-		}
+		});
 		Assert.Equal("A new course is waiting", Txt("HomePanel/timerZone/title"));
 	}
 
