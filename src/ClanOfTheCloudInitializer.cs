@@ -139,7 +139,9 @@ public class ClanOfTheCloudInitializer : MonoBehaviour, IInitializer {
 	{
 		Promise<bool> success = new Promise<bool>();
 
-		Gamer.Properties.GetKey("isUser").Done((bundle) => {
+		Gamer.Properties.GetKey("isUser").Catch((Exception e) => {
+			success.Reject(e);
+		}).Done((bundle) => {
 			bool isOld = bundle.GetBool("isUser", false);
 			PLog.Log("is user json : " + bundle.ToJson());
 			PLog.Log("is old : " + isOld);
@@ -147,17 +149,19 @@ public class ClanOfTheCloudInitializer : MonoBehaviour, IInitializer {
 			{
 				PushNotification push = new PushNotification ();
 
+				SmartCultureInfo backupCulture = LanguageManager.Instance.CurrentlyLoadedCulture;
 				List<SmartCultureInfo> languages = LanguageManager.Instance.GetSupportedLanguages();
 				for (int l = 0; l<languages.Count; ++l)
 				{
-					// Switches the active language for each entry, so the loop leaves the last
-					// supported language active.
+					// Switches the active language for each entry; the player's language is put
+					// back after the loop.
 					LanguageManager.Instance.ChangeLanguage(languages[l].languageCode);
 					string messageNotif = LanguageManager.Instance.GetTextValue("newPlayerNotification");
 					messageNotif = messageNotif.Replace("{friend}", (string)GamerProfile["displayName"]);
 					push.Message(languages[l].languageCode, messageNotif);
 					Debug.Log("culture info : " + languages[l].languageCode);
 				}
+				LanguageManager.Instance.ChangeLanguage(backupCulture);
 
 				Gamer.Community.ListFriends(false).Catch((Exception e) => {
 					success.Reject(e);

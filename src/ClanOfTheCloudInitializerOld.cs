@@ -117,7 +117,9 @@ public class ClanOfTheCloudInitializerOld : MonoBehaviour, IInitializer {
 	{
 		Promise<bool> success = new Promise<bool>();
 
-		Gamer.Properties.GetKey("isUser").Done((bundle) => {
+		Gamer.Properties.GetKey("isUser").Catch((Exception e) => {
+			success.Reject(e);
+		}).Done((bundle) => {
 			bool isOld = bundle.GetBool("isUser", false);
 			PLog.Log("is user json : " + bundle.ToJson());
 			PLog.Log("is old : " + isOld);
@@ -125,15 +127,16 @@ public class ClanOfTheCloudInitializerOld : MonoBehaviour, IInitializer {
 			{
 				PushNotification push = new PushNotification ();
 
+				SmartCultureInfo backupCulture = LanguageManager.Instance.CurrentlyLoadedCulture;
 				List<SmartCultureInfo> languages = LanguageManager.Instance.GetSupportedLanguages();
 				for (int l = 0; l<languages.Count; ++l)
 				{
-					// Leaves the last supported language selected.
 					LanguageManager.Instance.ChangeLanguage(languages[l].languageCode);
 					string messageNotif = LanguageManager.Instance.GetTextValue("newPlayerNotification");
 					messageNotif = messageNotif.Replace("{friend}", (string)GamerProfile["displayName"]);
 					push.Message(languages[l].languageCode, messageNotif);
 				}
+				LanguageManager.Instance.ChangeLanguage(backupCulture);
 
 				Gamer.Community.ListFriends(false).Catch((Exception e) => {
 					success.Reject(e);

@@ -130,6 +130,7 @@ public class FacebookInitializer : MonoBehaviour, IInitializer
 				if (!isFacebookUser)
 				{
 					PushNotification push = new PushNotification();
+					SmartCultureInfo backupCulture = LanguageManager.Instance.CurrentlyLoadedCulture;
 					List<SmartCultureInfo> cultures = LanguageManager.Instance.GetSupportedLanguages();
 					for (int i = 0; i < cultures.Count; ++i)
 					{
@@ -138,6 +139,7 @@ public class FacebookInitializer : MonoBehaviour, IInitializer
 						pushMsg = pushMsg.Replace("{friend}", ClanOfTheCloudInitializer.GamerProfile["displayName"]);
 						push.Message(cultures[i].languageCode, pushMsg);
 					}
+					LanguageManager.Instance.ChangeLanguage(backupCulture);
 
 					ClanOfTheCloudInitializer.Gamer.Community.ListFriends(false)
 						.Catch(e =>

@@ -23,15 +23,17 @@ public class FriendsNotifier
         PlayerPrefs.SetInt(key, 1);
         PLog.Log("send notif to " + gamerID);
         PushNotification pn = new PushNotification();
+        var backupCulture = LanguageManager.Instance.CurrentlyLoadedCulture;
         var supportedLanguages = LanguageManager.Instance.GetSupportedLanguages();
         for (int i = 0; i < supportedLanguages.Count; ++i) {
             // Switches the active language for each entry to build one message per language; the
-            // last supported language stays active afterwards.
+            // player's language is put back after the loop.
             LanguageManager.Instance.ChangeLanguage(supportedLanguages[i].languageCode);
             string message = LanguageManager.Instance.GetTextValue("exceededNotification");
             message = message.Replace("{friend}", (string)ClanOfTheCloudUtil.GamerProfile["displayName"]);
             pn.Message(supportedLanguages[i].languageCode, message);
         }
+        LanguageManager.Instance.ChangeLanguage(backupCulture);
 
         ClanOfTheCloudUtil.Gamer.Community.SendEvent(gamerID, CotcSdk.Bundle.CreateObject(), pn).Catch(e => {
             PLog.Log("send notif error : " + e.Message);

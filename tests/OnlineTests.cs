@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using CotcSdk;
 using elvevo.chain;
 using elvevo.social;
 using Facebook.Unity;
+using SmartLocalization;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Xunit;
@@ -123,11 +125,12 @@ public class OnlineTests : IDisposable
 		Assert.Equal(id, (string)Assert.Single(palEvents)["from"]);
 		Assert.True(Get(ClanOfTheCloudUtil.Gamer.Properties.Domain(Cross).GetKey("isUser")).GetBool("isUser"));
 
-		// The next start resumes the saved session, whoever signs in on the device.
+		// The next start resumes the saved session, whoever signs in on the device, and tells no friend again.
 		SetPlayer(Unique("other"));
 		GameRun.Start();
 		Assert.Equal(SocialInitializer.PrimaryStatus.connected, SocialInitializer.primaryStatus);
 		Assert.Equal(id, ClanOfTheCloudUtil.Gamer.GamerId);
+		Assert.Single(palEvents);
 	}
 
 	[Fact]
@@ -190,7 +193,11 @@ public class OnlineTests : IDisposable
 		GameRun.Start();
 		Gamer pal = Gamer(Unique("pal"));
 		List<Bundle> palEvents = Events(pal, "private");
-		FriendsNotifier.NotifyForHighscore(pal.GamerId, 30);
+		GameRun.InTwoLanguages(() =>
+		{
+			FriendsNotifier.NotifyForHighscore(pal.GamerId, 30);
+			Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+		});
 		FriendsNotifier.NotifyForHighscore(pal.GamerId, 30);
 		FriendsNotifier.NotifyForHighscore(pal.GamerId, 31);
 		Engine.Wait(0.1f);
@@ -314,35 +321,44 @@ public class OnlineTests : IDisposable
 		Gamer pal = Get(ClanOfTheCloudInitializer.Cloud.Login(LoginNetwork.Facebook, palFb, "t"));
 		MakeFriends(pal, "private", me);
 		List<Bundle> palEvents = Events(pal, "private");
-		Assert.True(Get(ClanOfTheCloudInitializer.ProcessAsNewPlayer()));
-		Assert.True(Get(ClanOfTheCloudInitializer.ProcessAsNewPlayer()));
-		Engine.Wait(0.1f);
-		Assert.Single(palEvents);
+		// Each new-player notice is written in every language, and the player's language is kept.
+		GameRun.InTwoLanguages(() =>
+		{
+			Assert.True(Get(ClanOfTheCloudInitializer.ProcessAsNewPlayer()));
+			Assert.True(Get(ClanOfTheCloudInitializer.ProcessAsNewPlayer()));
+			Engine.Wait(0.1f);
+			Assert.Single(palEvents);
 
-		var facebook = go.AddComponent<FacebookInitializer>();
-		bool fbReady = false;
-		facebook.Initialize(ok => fbReady = ok);
-		Engine.Wait(0.1f);
-		Assert.True(fbReady && FB.IsInitialized);
-		SignInStandIn.FacebookFriends.AddRange(new[] { ("y1", "A", "B", "A B"), ("y2", "C", "D", "C D"), (palFb, "Pal", "E", "Pal E") });
-		int logins = 0;
-		FacebookInitializer.Login().Done(d => logins++);
-		Engine.Wait(1);
-		FacebookInitializer.Login().Done(d => logins++);
-		Engine.Wait(1);
-		Assert.Equal(2, logins);
-		Assert.Equal(2, palEvents.Count);
-		Assert.Equal(mine.GamerId, Get(ClanOfTheCloudInitializer.Cloud.Login(LoginNetwork.Facebook, me, "t", true)).GamerId);
+			var facebook = go.AddComponent<FacebookInitializer>();
+			bool fbReady = false;
+			facebook.Initialize(ok => fbReady = ok);
+			Engine.Wait(0.1f);
+			Assert.True(fbReady && FB.IsInitialized);
+			SignInStandIn.FacebookFriends.AddRange(new[] { ("y1", "A", "B", "A B"), ("y2", "C", "D", "C D"), (palFb, "Pal", "E", "Pal E") });
+			int logins = 0;
+			FacebookInitializer.Login().Done(d => logins++);
+			Engine.Wait(1);
+			FacebookInitializer.Login().Done(d => logins++);
+			Engine.Wait(1);
+			Assert.Equal(2, logins);
+			Assert.Equal(2, palEvents.Count);
+			Assert.Equal(mine.GamerId, Get(ClanOfTheCloudInitializer.Cloud.Login(LoginNetwork.Facebook, me, "t", true)).GamerId);
 
-		// The old initializer's own login is an empty stub; its new-player notice runs for a gamer set on it.
-		ClanOfTheCloudInitializerOld.Gamer = pal;
-		ClanOfTheCloudInitializerOld.GamerProfile = Get(pal.Profile.Get());
-		ClanOfTheCloudInitializer.Loop.Stop();
-		List<Bundle> myEvents = Events(mine, "private");
-		Assert.True(Get(ClanOfTheCloudInitializerOld.ProcessAsNewPlayer()));
-		Assert.True(Get(ClanOfTheCloudInitializerOld.ProcessAsNewPlayer()));
-		Engine.Wait(0.1f);
-		Assert.Equal(pal.GamerId, (string)Assert.Single(myEvents)["from"]);
+			// The old initializer's own login is an empty stub; its new-player notice runs for a gamer set on it.
+			ClanOfTheCloudInitializerOld.Gamer = pal;
+			ClanOfTheCloudInitializerOld.GamerProfile = Get(pal.Profile.Get());
+			ClanOfTheCloudInitializer.Loop.Stop();
+			List<Bundle> myEvents = Events(mine, "private");
+			Assert.True(Get(ClanOfTheCloudInitializerOld.ProcessAsNewPlayer()));
+			Assert.True(Get(ClanOfTheCloudInitializerOld.ProcessAsNewPlayer()));
+			Engine.Wait(0.1f);
+			Assert.Equal(pal.GamerId, (string)Assert.Single(myEvents)["from"]);
+			Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+		});
+
+		// A server that refuses the gamer's session rejects the notice instead of leaving it unanswered.
+		ClanOfTheCloudInitializer.Gamer = (Gamer)Activator.CreateInstance(typeof(Gamer), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, Unique("gone"), "s" }, null);
+		Assert.Throws<CotcException>(() => Get(ClanOfTheCloudInitializer.ProcessAsNewPlayer()));
 	}
 
 	[Fact]

@@ -169,12 +169,11 @@ namespace elvevo.social{
 					}).Done(delegate(Gamer newGamer) {
 						PrepareEventLoop(newGamer);
 						isLogged = true;
-						// A resumed session is treated as already checked, so DetectNewPlayer is
-						// skipped; isOldUser is forced false here, which makes FetchFriends,
-						// NotifyNewFriends, UploadSocialAvatar and MarkAsOldPlayer run for this
-						// gamer.
+						// A resumed session is not checked yet, so DetectNewPlayer reads "isUser"
+						// to tell whether FetchFriends, NotifyNewFriends, UploadSocialAvatar and
+						// MarkAsOldPlayer still run for this gamer.
 						isOldUser=false;
-						newUserChecked=true;
+						newUserChecked=false;
 						todo.DoNext();
 					});
 				}else{
@@ -449,10 +448,11 @@ namespace elvevo.social{
 		static void PrepareEventLoop(Gamer newGamer){
 			
 			PLog.Log("LOGGED : "+ newGamer.GamerId);
-			// A previous gamer's default-domain loop is stopped before replacing it.
+			// A previous gamer's loops are stopped before replacing them.
 			if (Gamer != null) {
 				PLog.Log("Current gamer "+Gamer.GamerId+" has been dismissed");
 				Loop.Stop();
+				LoopCross.Stop();
 			}
 
 			Gamer = newGamer;

@@ -48,7 +48,7 @@ class PlayGamesUtil
 					
 					PlayGamesPlatform.Activate ();
 					
-					// The callback may arrive off the Unity main thread, so the success path is
+					// The callback may arrive off the Unity main thread, so both paths are
 					// marshalled back before touching the chain.
 					Social.localUser.Authenticate ((bool success) => {
 						PLog.Log("Social.localUser.Authenticate success : "+success);
@@ -70,8 +70,10 @@ class PlayGamesUtil
 						}
 						else
 						{
-							PLog.Log("sending fail thread");
-							todo.Cut();
+							PlayGamesHelperObject.RunOnGameThread(() => {
+								PLog.Log("sending fail thread");
+								todo.Cut();
+							});
 
 						}
 
