@@ -65,12 +65,11 @@ class AchievmentManager
 	/// </summary>
 	public static void PlayInARow ()
 	{
-		string playedSeeds = PlayerPrefs.GetString ("playedSeeds", string.Empty);
-		// Contains is a substring test, so a seed that appears inside a longer stored seed also
-		// matches.
+		string playedSeeds = "," + PlayerPrefs.GetString ("playedSeeds", string.Empty);
+		// Each seed is looked up between commas, so it never matches inside a longer stored seed.
 		if (!playedSeeds.Contains (getSeed (0))) {
-			playedSeeds += getSeed (0) + ",";
-			PlayerPrefs.SetString ("playedSeeds", playedSeeds);
+			playedSeeds += getSeed (0).Substring (1);
+			PlayerPrefs.SetString ("playedSeeds", playedSeeds.Substring (1));
 		}
 
 		// Two days means today and yesterday are both present; the 5 and 10 day checks extend the
@@ -143,8 +142,8 @@ class AchievmentManager
 	/// </summary>
 	private static string getSeed (double delta)
 	{
-		return GameStatic.SERVER_TIME.AddDays (-delta).Year.ToString () +
-		GameStatic.SERVER_TIME.AddDays (-delta).DayOfYear.ToString ();
+		return "," + GameStatic.SERVER_TIME.AddDays (-delta).Year.ToString () +
+		GameStatic.SERVER_TIME.AddDays (-delta).DayOfYear.ToString () + ",";
 	}
 
 	/// <summary>

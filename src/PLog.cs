@@ -40,6 +40,9 @@ public class PLog : MonoBehaviour {
 				instance = p1.AddComponent<PLog> ();
 				p1.name = "ElvevoConsole";
 			}
+			else {
+				instance = gobj.GetComponent<PLog> ();
+			}
 			
 		}
 	}

@@ -90,8 +90,12 @@ namespace elvevo.pPromize {
 			timer.Elapsed += (object source, System.Timers.ElapsedEventArgs args) => {
 				PLog.Log("Promize timeout : " + name);
 
-				// The timeout callback receives the promise itself, not a result.
-				timeoutCallback(this);
+				// The timeout callback receives the promise itself, not a result. It is read once, as a
+				// promise completing meanwhile clears it.
+				Action<object> callback = timeoutCallback;
+				if (callback != null) {
+					callback(this);
+				}
 
 				this.Clear();
 			};
