@@ -44,7 +44,7 @@ public class ClanOfTheCloudInitializerOld : MonoBehaviour, IInitializer {
 		DateTime serverTime = DateTime.UtcNow;
 		GameStatic.SERVER_TIME = serverTime;
 		GameStatic.RND_SEED = int.Parse(serverTime.Year.ToString() + serverTime.DayOfYear.ToString());
-		originalServerTime = GameStatic.SERVER_TIME.AddMilliseconds(0);
+		originalServerTime = GameStatic.SERVER_TIME;
 		createdServerTime = DateTime.Now;
 
 		var cotcobj = FindObjectOfType<CotcGameObject>();
@@ -83,7 +83,7 @@ public class ClanOfTheCloudInitializerOld : MonoBehaviour, IInitializer {
 					DateTime.TryParse(arg.AsBundle().GetString("utc", null), out serverTime);
 					GameStatic.SERVER_TIME = serverTime;
 					GameStatic.RND_SEED = int.Parse(serverTime.Year.ToString() + serverTime.DayOfYear.ToString());
-					originalServerTime = GameStatic.SERVER_TIME.AddMilliseconds(0);
+					originalServerTime = GameStatic.SERVER_TIME;
 					createdServerTime = DateTime.Now;
 				});
 

@@ -158,8 +158,6 @@ public class GameManager : MonoBehaviour
 
 			FriendScore fs = new FriendScore (count, tex, null);
 
-			float deltaX = fs.score;
-
 			GameObject g = (GameObject)Instantiate (Resources.Load ("UserBestPosition", typeof(GameObject)));
 
 			g.transform.parent = map.transform;
@@ -192,8 +190,6 @@ public class GameManager : MonoBehaviour
 		for (int i = 0; i < scoreList.Count; i++) {
 
 			FriendScore fs = scoreList [i];
-
-			 float deltaX = fs.score;
 
 			GameObject g = (GameObject)Instantiate (Resources.Load ("UserBestPosition", typeof(GameObject)));
 
@@ -229,10 +225,6 @@ public class GameManager : MonoBehaviour
 
 			GameObject g = (GameObject)Instantiate (Resources.Load ("UserBestPosition", typeof(GameObject)));
 			g.name = "UserBestPosition";
-
-			float distance = (g .transform.position - Camera.main.transform.position).z;
-			float leftBorder = Camera.main.ViewportToWorldPoint (new Vector3 (0, 0, distance)).x;
-			float rightBorder = Camera.main.ViewportToWorldPoint (new Vector3 (1, 0, distance)).x;
 
 			friendsPosition.Add (g.GetComponent<UserBestPosition> ());
 			g.transform.position = new Vector3 (balloon.transform.position.x, 7, 0);
@@ -432,10 +424,7 @@ public class GameManager : MonoBehaviour
 
 		RaycastHit2D hit = Physics2D.Raycast (balloon.transform.position + (Vector3.down * 1.1f), -Vector2.up);
 	
-		float s = 10;
-
-
-		s = (15 + hit.distance * 0.3f);
+		float s = (15 + hit.distance * 0.3f);
 
 	}
 
@@ -451,7 +440,6 @@ public class GameManager : MonoBehaviour
 
 
 
-		Transform platform = coll.collider.transform;
 		string platformName = map.GetBalloonPlatformName (balloon);
 		PLog.Log("CRASH ON : "+platformName);
 

@@ -31,10 +31,10 @@ public class GameOverBasicPanel : UIBase
         RectTransform btnReplay = transform.Find ("btnPlay").GetComponent<RectTransform> ();
         // Hides the replay button, waits 1.2 seconds, then scales it from zero to full size over
         // 0.3 seconds.
-        tweeny.Tweeny.Create (new System.Action (() => {
+        tweeny.Tweeny.Create (() => {
             btnReplay.localScale = Vector3.zero;
             btnReplay.gameObject.SetActive (false);
-        })).Delay (1.2f).Event (delegate(tweeny.TweenyQueue queue) {
+        }).Delay (1.2f).Event (delegate(tweeny.TweenyQueue queue) {
             btnReplay.gameObject.SetActive (true);
         }).Tween (0.3f, delegate(float time) {
             btnReplay.localScale = Vector3.Lerp (Vector3.zero, Vector3.one, tweeny.Tweeny.EaseOut (time));

@@ -73,7 +73,7 @@ public class GameStatic : MonoBehaviour, IInitializer {
 
 			// Records the server time and the local clock at that moment so Update can advance
 			// SERVER_TIME by local elapsed time.
-			originalServerTime = SERVER_TIME.AddMilliseconds(0);
+			originalServerTime = SERVER_TIME;
 			createdServerTime = DateTime.Now;
 			return true;
 		}

@@ -247,10 +247,7 @@ public class Map : MonoBehaviour
 
 		RaycastHit2D hit = Physics2D.Raycast (balloon.transform.position + (Vector3.down * 1.1f), -Vector2.up);
 	
-		float s = 10;
-
-
-		s = (10 + hit.distance * 0.3f);
+		float s = (10 + hit.distance * 0.3f);
 		cam.orthographicSize = Mathf.Lerp(cam.orthographicSize,s,0.01f);
 
 	}

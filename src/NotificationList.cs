@@ -32,7 +32,7 @@ public class NotificationList
 	public void AddNotification(string id, string title, string body, int seconds)
 	{
 		// compute schedule time
-		DateTime publish = DateTime.Now.AddSeconds((double)seconds);
+		DateTime publish = DateTime.Now.AddSeconds(seconds);
 
 		// add new notif
 		NotificationItem ni = new NotificationItem();

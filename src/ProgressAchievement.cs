@@ -47,7 +47,7 @@ class ProgressAchievement
 
 	public float GetPercent ()
 	{
-		return ((float)currentValue) / ((float)maxCount) * 100f;
+		return ((float)currentValue) / maxCount * 100f;
 	}
 
 	public string GetID ()

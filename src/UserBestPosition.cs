@@ -100,7 +100,6 @@ public class UserBestPosition : MonoBehaviour {
 
     // Viewport x the marker may not pass: count 3, deltaX 1 gives 0.7 - 0.1 = 0.6.
     float stopPosition = 0.7f - (deltaX * (0.3f / count));
-    float sinResult = Mathf.Cos(currentPosition.x) * 0.02f + 0.09f;
     currentPosition.x += 0.17f;
     currentPosition.y = Mathf.Cos(currentPosition.x * 0.5f) * 0.1f + startY;
 

@@ -44,20 +44,17 @@ namespace tweeny {
 			} else if (val < 0.727272f) {
 				float n1 = 7.5625f;
 				float tmp = val - 0.545454f;
-				val = tmp;
-				val = n1 * tmp * val+3f/4f;
+				val = n1 * tmp * tmp+3f/4f;
 
 			} else if (val < 0.90909f) {
 				float n2 = 7.5625f;
 				float tmp = val - 0.818181f;
-				val = tmp;
-				val = n2 * tmp * val+15f/16f;
+				val = n2 * tmp * tmp+15f/16f;
 			} else {
 				float n3 = 7.5625f;
 				float tmp = val - 0.9545454f;
 
-				val = tmp;
-				val = n3 * tmp * val+63f/64f;
+				val = n3 * tmp * tmp+63f/64f;
 			}
 			return val;
 		}
