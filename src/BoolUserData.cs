@@ -59,12 +59,12 @@ public class BoolUserData{
 		{
 			if(!PlayerPrefs.HasKey(name))
 			{
-				int setValue = 0;
+				int intValue = 0;
 				if(defaultValue)
 				{
-					setValue = 1;
+					intValue = 1;
 				}
-				PlayerPrefs.SetInt(name,setValue);
+				PlayerPrefs.SetInt(name,intValue);
 				currentValue = defaultValue;
 			}
 			else

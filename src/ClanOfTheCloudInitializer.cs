@@ -200,8 +200,8 @@ public class ClanOfTheCloudInitializer : MonoBehaviour, IInitializer {
 		// A previous login's event loop is stopped before replacing it, so only one loop runs.
 		if (Gamer != null)
 		{
-			var oldGamer = Gamer.GamerId;
-			PLog.Log ("Current gamer " + oldGamer + " has been dismissed");
+			var oldGamerId = Gamer.GamerId;
+			PLog.Log ("Current gamer " + oldGamerId + " has been dismissed");
 			Loop.Stop ();
 		}
 

@@ -174,8 +174,8 @@ public class ClanOfTheCloudInitializerOld : MonoBehaviour, IInitializer {
 		// Stops the earlier event loop so only one stays active.
 		if (Gamer != null)
 		{
-			var oldGamer = Gamer.GamerId;
-			PLog.Log ("Current gamer " + oldGamer + " has been dismissed");
+			var oldGamerId = Gamer.GamerId;
+			PLog.Log ("Current gamer " + oldGamerId + " has been dismissed");
 			Loop.Stop ();
 		}
 

@@ -227,9 +227,9 @@ public class FacebookInitializer : MonoBehaviour, IInitializer
             List<Bundle> data = root["data"].AsArray();
 
             // create friends list from json
-            foreach (Bundle bu in data)
+            foreach (Bundle friend in data)
             {
-                addDataTo.Add(new SocialNetworkFriend((string)bu["id"], (string)bu["first_name"], (string)bu["last_name"], (string)bu["name"]));
+                addDataTo.Add(new SocialNetworkFriend((string)friend["id"], (string)friend["first_name"], (string)friend["last_name"], (string)friend["name"]));
             }
 
             // see if there is next page

@@ -141,7 +141,7 @@ public class GameManager : MonoBehaviour
 	private void InitHighScoresFake(){
 
 		int NBFAKE = 7;
-		int count = (NBFAKE * 15) + 50 + (int)GameStatic.GetDailyBestScore();
+		int fakeScore = (NBFAKE * 15) + 50 + (int)GameStatic.GetDailyBestScore();
 
 		List<FriendScore> scoreList = HighscoreManager.GetFriendsScoreList ();
 		friendsPosition = new List<UserBestPosition> ();
@@ -153,10 +153,10 @@ public class GameManager : MonoBehaviour
 
 			Debug.Log ("adding fake friend");
 
-			count -= UnityEngine.Random.Range (5, 25);
+			fakeScore -= UnityEngine.Random.Range (5, 25);
 
 
-			FriendScore fs = new FriendScore (count, tex, null);
+			FriendScore fs = new FriendScore (fakeScore, tex, null);
 
 			GameObject g = (GameObject)Instantiate (Resources.Load ("UserBestPosition", typeof(GameObject)));
 

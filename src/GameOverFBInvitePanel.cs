@@ -40,8 +40,8 @@ public class GameOverFBInvitePanel : UIBase {
         {
             // Jewels still needed, e.g. price 100 with 70 held shows 30; this screen never
             // unlocks, so the value can be zero or negative.
-            int price = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
-            GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + price;
+            int jewelLeftCount = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
+            GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + jewelLeftCount;
         }
 
         RectTransform btnReplay = transform.Find("btnPlay").GetComponent<RectTransform>();

@@ -38,8 +38,8 @@ public class GameOverFBLoginPanel : UIBase {
         {
             // Remaining cost, e.g. 100 minus 70 held is 30; nothing is unlocked here, so zero or
             // negative values can show.
-            int price = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
-            GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + price;
+            int jewelLeftCount = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
+            GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + jewelLeftCount;
         }
 
         RectTransform btnReplay = transform.Find("btnPlay").GetComponent<RectTransform>();

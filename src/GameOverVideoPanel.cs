@@ -37,8 +37,8 @@ public class GameOverVideoPanel : UIBase {
         GetChildComponent<Button>("btnHome").onClick.AddListener(OnClickHome);
 
         // Shown without a locked-balloon check, unlike the other variants.
-        int price = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
-        GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + price;
+        int jewelLeftCount = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
+        GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + jewelLeftCount;
 
         RectTransform btnReplay = transform.Find("btnPlay").GetComponent<RectTransform>();
         tweeny.Tweeny.Create(() =>
@@ -129,8 +129,8 @@ public class GameOverVideoPanel : UIBase {
 
                         GetChildComponent<NewFreeBalloonElement>("newFreeBalloonElement").Open(balloonData);
 						}
-        int price = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
-        GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + price;
+        int jewelLeftCount = GameStatic.balloonManager.GetNextFreeBalloonPrice() - GameStatic.jewelsCount.GetValue();
+        GetChildComponent<Text>("jewelElement/jewelLeftField").text = SmartLocalization.LanguageManager.Instance.GetTextValue("nextFreeBalloon") + jewelLeftCount;
 	}
 
 	void onClickPlay()

@@ -66,8 +66,8 @@ public class HomePanel : UIBase {
     {
         // Counts to 23:59:59 of the server day, so at 00:00:00 it shows 23:59:59 and at midnight
         // it never reaches 00:00:00 exactly.
-        System.DateTime nextMoonTime = new System.DateTime(GameStatic.SERVER_TIME.Year, GameStatic.SERVER_TIME.Month, GameStatic.SERVER_TIME.Day, 23, 59, 59);
-        System.TimeSpan timeDiff = nextMoonTime.Subtract(GameStatic.SERVER_TIME);
+        System.DateTime endOfDayTime = new System.DateTime(GameStatic.SERVER_TIME.Year, GameStatic.SERVER_TIME.Month, GameStatic.SERVER_TIME.Day, 23, 59, 59);
+        System.TimeSpan timeDiff = endOfDayTime.Subtract(GameStatic.SERVER_TIME);
         // Zero-padded by hand, e.g. 5 hours, 3 minutes, 9 seconds gives "05:03:09".
         string hours = timeDiff.Hours < 10 ? "0"+timeDiff.Hours : timeDiff.Hours.ToString();
         string minutes = timeDiff.Minutes < 10 ? "0" + timeDiff.Minutes : timeDiff.Minutes.ToString();

@@ -140,11 +140,11 @@ public class Map : MonoBehaviour
 	{
 		// Drawn even for checkpoints and test mode, so the seeded sequence is consumed the same
 		// way every run.
-		int boosternId = random.Next(0,totalPlatforms);
+		int platformId = random.Next(0,totalPlatforms);
 		if(onlyTestPlatform){
-			boosternId = testPlatformID;
+			platformId = testPlatformID;
 		}
-		string platformSampleName = "Platforms/Platform"+boosternId;
+		string platformSampleName = "Platforms/Platform"+platformId;
 
 		//check for check point
 		if ((platformCreated+1) % checkPointInterval == 0) {
@@ -173,7 +173,7 @@ public class Map : MonoBehaviour
 			g.transform.Find("checkpoint").GetComponent<Checkpoint>().Deactivate();
 			g.name = "Checkpoint";
 		}else
-			g.name = "Platform" + boosternId;
+			g.name = "Platform" + platformId;
 
 		platforms.Add (g);
 		platformCreated++;

@@ -19,8 +19,8 @@ public class OptionPanel : UIBase {
 	void Start () {
 		Button btnClose = GetChildComponent<Button> ("popup/btnClose");
 		btnClose.onClick.AddListener (OnClickClose);
-		btnClose = GetChildComponent<Button> ("popup/logo");
-		btnClose.onClick.AddListener (OnClickLogo);
+		Button btnLogo = GetChildComponent<Button> ("popup/logo");
+		btnLogo.onClick.AddListener (OnClickLogo);
 
 		GetChildComponent<Button>("popup/grid/btnRestorePurchase").onClick.AddListener(OnClickRestore);
 		GetChildComponent<Button>("popup/grid/btnNoAds").onClick.AddListener(OnClickNoAds);

@@ -23,7 +23,7 @@ public class PLog : MonoBehaviour {
 	}
 	public static void Clear()
 	{
-		instance.str = string.Empty;
+		instance.messages = string.Empty;
 	}
 
 	static bool created = false;
@@ -36,9 +36,9 @@ public class PLog : MonoBehaviour {
 			GameObject gobj = GameObject.Find ("ElvevoConsole");
 
 			if (gobj == null) {
-				GameObject p1 = new GameObject ();
-				instance = p1.AddComponent<PLog> ();
-				p1.name = "ElvevoConsole";
+				GameObject consoleObject = new GameObject ();
+				instance = consoleObject.AddComponent<PLog> ();
+				consoleObject.name = "ElvevoConsole";
 			}
 			else {
 				instance = gobj.GetComponent<PLog> ();
@@ -51,11 +51,11 @@ public class PLog : MonoBehaviour {
 	private int clickCount = 0;
 	private float timeToClick = 0;
 
-	private string str = string.Empty;
+	private string messages = string.Empty;
 	private void AddMessage(string msg)
 	{
 		// Newest messages are prepended so they appear at the top of the box.
-		str = msg + "\n" + str;
+		messages = msg + "\n" + messages;
 	}
 	public bool isDebugMode = false;
 
@@ -101,7 +101,7 @@ public class PLog : MonoBehaviour {
 				isOpened = false;
 			}
 			GUI.skin.box.wordWrap = true;
-			GUI.Box (new Rect (0, 30, native_width, native_height - 30), str);
+			GUI.Box (new Rect (0, 30, native_width, native_height - 30), messages);
 
 		}
 		else

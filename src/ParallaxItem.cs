@@ -11,19 +11,19 @@ public class ParallaxItem : MonoBehaviour {
   public Vector2 size = Vector2.zero;
   public float repopX;
 
-  private Vector2 size2;
-  private float repopX2;
+  private Vector2 scaledSize;
+  private float scaledRepopX;
 
 	void Awake () {
-    size2 = (size * transform.localScale.x);
-    repopX2 = (repopX * transform.localScale.x) - size2.x / 2;
+    scaledSize = (size * transform.localScale.x);
+    scaledRepopX = (repopX * transform.localScale.x) - scaledSize.x / 2;
 	}
 	
 	void Update () {
     transform.Translate(Vector3.left * SPEED * Time.deltaTime * speedRatio);
     // Once the right edge, using the width scaled in Awake, passes local x -0.2, the item wraps
     // back to local x 0.678.
-    if ((transform.localPosition.x + size2.x / 2f) < -0.2f) {
+    if ((transform.localPosition.x + scaledSize.x / 2f) < -0.2f) {
       Vector3 newPos = new Vector3(0.678f, transform.localPosition.y, 0);
       transform.localPosition = newPos;
     }

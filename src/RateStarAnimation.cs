@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class RateStarAnimation : MonoBehaviour
 {
 	private Image star;
-	private float lastTime;
+	private float elapsed;
 
 	// Use this for initialization
 	void Start ()
@@ -18,9 +18,9 @@ public class RateStarAnimation : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		lastTime += Time.deltaTime;
-		if (lastTime > 0.5f) {
-			lastTime = 0;
+		elapsed += Time.deltaTime;
+		if (elapsed > 0.5f) {
+			elapsed = 0;
 			star.color = new Color(Random.value, Random.value, Random.value, 1f);
 		}
 	}

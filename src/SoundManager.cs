@@ -61,10 +61,10 @@ public class SoundManager : MonoBehaviour, IInitializer
 
     public static void SwitchUseSound()
     {
-        bool b = useSound.GetValue();
-        b = !b;
-        useSound.SetValue(b);
-        if (b == true)
+        bool soundOn = useSound.GetValue();
+        soundOn = !soundOn;
+        useSound.SetValue(soundOn);
+        if (soundOn == true)
         {
             AudioListener.volume = 1;
         }
@@ -148,9 +148,9 @@ public class SoundManager : MonoBehaviour, IInitializer
         GameObject go = new GameObject();
         go.transform.parent = gameObject.transform;
         go.name = "SOUND";
-        AudioSource ap = go.AddComponent<AudioSource>();
-        audioSourceList.Add(ap);
-        return ap;
+        AudioSource audioSource = go.AddComponent<AudioSource>();
+        audioSourceList.Add(audioSource);
+        return audioSource;
     }
 
     void Update()
