@@ -24,8 +24,7 @@ public class GameOverHighScorePanel : UIBase {
             panel.RegisterIntroTweenTarget("jewelElement", 0.1f, 0.7f);
         }
 
-        // The highscore badge tweens in first (0.2) with a 1 s duration, ahead of the other
-        // elements.
+        // The highscore badge tweens in last: after a 1 s delay, over 0.2 s.
         panel.RegisterIntroTweenTarget("scoreElement/highscore", 1, 0.2f);
     }
 
